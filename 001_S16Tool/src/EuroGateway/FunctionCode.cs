@@ -14,6 +14,9 @@ namespace EuroGateway
         DATA            = 5,
         ERROR           = 6,
         ACK             = 7,
+        // A host sends only SELECT_DEVICE and DATA_RESPONSE; the link names them by its own use.
+        DEVICE_REQUEST  = SELECT_DEVICE,
+        ASDU            = DATA_RESPONSE,
         DATA_RESPONSE   = 8
     }
 }

@@ -326,9 +326,9 @@ namespace FileManager
 		{
 			name = FileName;
 			path = _Path == "" ? Directory.GetCurrentDirectory() : _Path;
-			if (path.Substring(path.Length - 1) != "\\")
+			if (path.Substring(path.Length - 1) != Path.DirectorySeparatorChar.ToString())
 			{
-				path += "\\";
+				path += Path.DirectorySeparatorChar;
 			}
 			startAddress = FileStartAddress;
 			length = FileLength;

@@ -169,7 +169,7 @@ namespace S16Tool
 		/// </summary>
 		private static string FaultRelayToString(faultRelay faultRelay)
 		{
-			if (faultRelay.value == faultRelayValue.faultRelayValueNoAlarm)
+			if (faultRelay.value == faultRelayValue.NoAlarm)
 				return Strings.T("No Alarm");
 
 			string alarm = Strings.T("Alarm");

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Net;
-using Gettext.Strings;
 using Microsoft.Win32;
 using CP210xManufacturing;
 using EuroGateway;
-using EuroGateway.Protocol;
 using S16Tool.Communication;
 using S16Tool.Lines;
 
@@ -280,6 +278,7 @@ namespace S16Tool
         {
             var discoverer = new EuroGatewayDeviceExplorer(itsDescriptorFactory);
             discoverer.RemoteIp = requestedIp;
+            discoverer.RequestedId = requestedId;
             devices.AddRange(discoverer.Discover());
             // A requested address is used for one search only. Later refreshes broadcast again
             // until ManuallyPerformedRefresh sets a new address.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using S16ToolConfiguration;
-using Gettext.Cs;
 
 namespace S16Tool
 {

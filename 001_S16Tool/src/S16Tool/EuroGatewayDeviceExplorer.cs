@@ -4,9 +4,7 @@ using System.Net.Sockets;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using Gettext.Strings;
 using EuroGateway;
-using EuroGateway.Protocol;
 
 namespace S16Tool
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
-using Gettext.Cs;
 using S16Tool;
+using S16Tool.Lines;
 
 namespace S16Tool
 {

@@ -50,8 +50,8 @@ namespace S16Tool
 			uartFwFile.SelectButtonClicked += ui.GetNewUartFile;
 			uartFwFile.PathChanged += ui.UartFwPathChanged;
 
-			var startFactory = new ButtonLine("factorybtn", Strings.T("Start manufacturing"), width: true,
-				onClick: ui.StartDeviceManufacturing);
+			var startFactory = new ButtonLine("factorybtn", Strings.T("Start manufacturing"), true,
+				ui.StartDeviceManufacturing);
 
 			fs_advanced.AddLine(configPath);
 			fs_advanced.AddLine(fwFile);

@@ -13,12 +13,12 @@ namespace S16Tool
 		/// A shared folder for all users; the device descriptor copies and the temporary descriptor
 		/// live here.
 		/// </summary>
-		public static String BASE_DIRECTORY = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\Protecta\S16_Tool";
+		public static String BASE_DIRECTORY = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Protecta", "S16_Tool");
         /// <summary>
         /// Depends on the working directory at the time the class is first used, not on the folder
         /// of the executable.
         /// </summary>
-        public static String SCHEMAS_DIRECTORY = Environment.CurrentDirectory + @"\Descriptors\Schemas";
+        public static String SCHEMAS_DIRECTORY = System.IO.Path.Combine(Environment.CurrentDirectory, "Descriptors", "Schemas");
 
 		String config;						// path for current config file
 		String fw;							// path for current S16 firmware file (*.bi2)
@@ -27,13 +27,13 @@ namespace S16Tool
 
 		static String itsDeviceDescriptorFile;
 		public static String CurrentDeviceDescriptorFile { get { return itsDeviceDescriptorFile; } }
-		public static String TemporaryDeviceDescriptorFile { get { return BASE_DIRECTORY + @"\~device.xml"; } }		
+		public static String TemporaryDeviceDescriptorFile { get { return System.IO.Path.Combine(BASE_DIRECTORY, "~device.xml"); } }		
 
 		public static void SetDeviceDescriptorFile(DeviceId id)
 		{
             // The ticks of the config date make the file name differ for each generation of the
             // same config name.
-            itsDeviceDescriptorFile = BASE_DIRECTORY + "\\" + id.ConfigName + "_" + id.ConfigDate.Ticks.ToString() + ".xml";
+            itsDeviceDescriptorFile = System.IO.Path.Combine(BASE_DIRECTORY, id.ConfigName + "_" + id.ConfigDate.Ticks.ToString() + ".xml");
 		}              
      
 		/// <summary>

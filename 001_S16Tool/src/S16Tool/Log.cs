@@ -38,6 +38,46 @@ namespace S16Tool
   }
 
   /// <summary>
+  /// A link frame; the prefix tells the direction, the postfix is empty.
+  /// </summary>
+  public class LinkLogEntry : LogEntry
+  {
+    readonly string itsPrefix;
+
+    protected LinkLogEntry(string message, string prefix)
+      : base(message)
+    {
+      itsPrefix = prefix;
+    }
+
+    public string Prefix
+    {
+      get { return itsPrefix; }
+    }
+
+    public string Postfix
+    {
+      get { return ""; }
+    }
+  }
+
+  public class LinkInEntry : LinkLogEntry
+  {
+    public LinkInEntry(string message)
+      : base(message, "<< ")
+    {
+    }
+  }
+
+  public class LinkOutEntry : LinkLogEntry
+  {
+    public LinkOutEntry(string message)
+      : base(message, ">> ")
+    {
+    }
+  }
+
+  /// <summary>
   /// Every operation locks the inner queue, so producers on any thread and the display or file
   /// readers can share one instance.
   /// </summary>
@@ -200,10 +240,10 @@ namespace S16Tool
       itsDeviceLogToFile = new ThreadSafeQueue<LogEntry>();
       itsGeneralLogToFile = new ThreadSafeQueue<LogEntry>();
       itsTimer = new System.Timers.Timer(1000.0);
-      detaliedPath = FilePaths.BASE_DIRECTORY + "\\" + DETALIED_LOG_FILE;
-      linkPath = FilePaths.BASE_DIRECTORY + "\\" + LINK_LOG_FILE;
-      devicePath = FilePaths.BASE_DIRECTORY + "\\" + DEVICE_LOG_FILE;
-      generalPath = FilePaths.BASE_DIRECTORY + "\\" + GENERAL_LOG_FILE;
+      detaliedPath = Path.Combine(FilePaths.BASE_DIRECTORY, DETALIED_LOG_FILE);
+      linkPath = Path.Combine(FilePaths.BASE_DIRECTORY, LINK_LOG_FILE);
+      devicePath = Path.Combine(FilePaths.BASE_DIRECTORY, DEVICE_LOG_FILE);
+      generalPath = Path.Combine(FilePaths.BASE_DIRECTORY, GENERAL_LOG_FILE);
       CreateFiles();
     }
 
@@ -256,7 +296,7 @@ namespace S16Tool
 
     static string GetErrorFileName()
     {
-      string mask = FilePaths.BASE_DIRECTORY + "\\" + CRITICAL_ERROR_LOG_FILE;
+      string mask = Path.Combine(FilePaths.BASE_DIRECTORY, CRITICAL_ERROR_LOG_FILE);
       // Takes the first free number from 1 to 999, e.g. _error3.log when _error1.log and
       // _error2.log exist.
       for (int i = 1; i < 1000; i++)

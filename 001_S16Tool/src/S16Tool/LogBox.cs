@@ -1,6 +1,5 @@
 namespace S16Tool
 {
-	using Gettext;
 	using System.Collections.Generic;
 	using System.IO;
 	using System;
@@ -267,8 +266,8 @@ namespace S16Tool
 			
 			// The name is unique only to the second. File.CreateText overwrites an existing file,
 			// so a second export in the same second replaces the first.
-			string path = this.currentDir + @"\~s16log_" 
-				+ DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture) + ".log";
+			string path = Path.Combine(this.currentDir, "~s16log_" 
+				+ DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture) + ".log");
 			
 			try
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using News.Lib;
 using System.Windows.Forms;
 using Print;
 using System.Drawing.Printing;

@@ -153,7 +153,7 @@ namespace S16Tool
                 e.Graphics.DrawString(print, PrintParameters.FONT, PrintParameters.BRUSH, new Point(PrintableArea.Location.X + (i + 9) * (2 * PrintParameters.GEN_SPACE / 3) + 3, PrintableArea.Location.Y));              
             }
 
-            DecreasePrintArea(ref PrintableArea);
+            Fieldset.DecreasePrintArea(ref PrintableArea);
         }
 
         /// <summary>

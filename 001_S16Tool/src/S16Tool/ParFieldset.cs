@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using News.Lib;
 using Print;
 using System.Drawing.Printing;
 

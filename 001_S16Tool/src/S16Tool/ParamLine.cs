@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using errors = S16Tool.DeviceError;
 using Print;
 using System.Drawing.Printing;
 
@@ -75,7 +74,7 @@ namespace S16Tool
             // all lines.
             e.Graphics.DrawString(ValueItemString + " " + this.Unit, PrintParameters.FONT, PrintParameters.BRUSH, new Point(PrintableArea.Location.X + 8 * PrintParameters.GEN_SPACE, PrintableArea.Location.Y + 2));
             
-            DecreasePrintArea(ref PrintableArea);
+            Fieldset.DecreasePrintArea(ref PrintableArea);
         }
 
         protected void ValueUI_KeyDown(object sender, KeyEventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Gettext.CS;
 using System.Threading;
 
 namespace S16Tool

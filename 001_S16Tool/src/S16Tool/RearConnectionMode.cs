@@ -1,5 +1,5 @@
-using Gettext.Cs;
 using S16Tool;
+using S16Tool.Lines;
 
 namespace S16Tool
 {

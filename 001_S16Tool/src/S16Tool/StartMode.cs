@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using S16Tool.Lines;
 using S16Tool.Resources;
 
 namespace S16Tool

@@ -119,7 +119,7 @@ namespace S16Tool
             // Releasing capture and sending a caption click lets Windows drag the borderless form
             // by its header.
             WinFunctions.ReleaseCapture();
-            WinFunctions.SendMessage(this.Handle, WinFunctions.WM_NCLBUTTONDOWN, WinFunctions.HT_CAPTION, 0);
+            WinFunctions.SendMessage(this.Handle, WM.NCLBUTTONDOWN, WM.HT_CAPTION, 0);
         }
 
         private void itsTextBox_KeyDown(object sender, KeyEventArgs e)

@@ -1,6 +1,4 @@
 using System;
-using Gettext.CS;
-using S16ToolEngine;
 using Microsoft.Win32;
 using System.Management;
 using System.Collections.Generic;
@@ -170,7 +168,7 @@ namespace S16Tool
                 ReturnCode = CP210x.SetSerialNumber(hdl, convertedSerialNumber, (byte)convertedSerialNumber.GetLength(0), true);
                 ReturnCode = CP210x.SetMaxPower(hdl, (byte)MaxPower);
                 ReturnCode = CP210x.SetDeviceVersion(hdl, DeviceVersion);
-                ReturnCode = CP210x.SetMaxPower(hdl, (byte)MaxPower);
+                ReturnCode = CP210x.SetSelfPower(hdl, SelfPower);
                 ReturnCode = CP210x.SetProductString(hdl, convertedProductString, (byte)convertedProductString.GetLength(0), true);
 
                 ReturnCode = CP210x.Reset(hdl);
@@ -318,7 +316,7 @@ namespace S16Tool
         {
             set
             {
-                if (value != CP210x.CP210x_SUCCESS)
+                if (value != CP210x.SUCCESS)
                 {
                     throw new CP210x_Exception(value);
                 }

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Gettext.Cs;
 using S16Tool;
 using S16Tool.Lines;
 

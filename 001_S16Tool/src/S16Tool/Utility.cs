@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Text;
-using Gettext.CS;
 
 namespace S16Tool
 {
@@ -48,7 +47,7 @@ namespace S16Tool
 
             for (int i = 0; i < copyFilesPath.Length; i++)
             {
-                copyFilesPath[i] = copyFilesPath[i].Replace(FilePaths.BASE_DIRECTORY + @"\", "");
+                copyFilesPath[i] = Path.GetFileName(copyFilesPath[i]);
                 for (int j = 0; j < (copyFilesPath[i].Length - 23); j++)
                 {
                     result += copyFilesPath[i][j];
@@ -108,7 +107,7 @@ namespace S16Tool
 
         public static string GetLicenceKey()
         {
-            if (!System.IO.File.Exists(FilePaths.BASE_DIRECTORY +@"\S16Tool.lic"))
+            if (!System.IO.File.Exists(Path.Combine(FilePaths.BASE_DIRECTORY, "S16Tool.lic")))
             {
                 return "";
             }
@@ -116,7 +115,7 @@ namespace S16Tool
             string encryptedLicenceKey = "";
             try
             {
-                using (StreamReader SR = new StreamReader(FilePaths.BASE_DIRECTORY + @"\S16Tool.lic"))
+                using (StreamReader SR = new StreamReader(Path.Combine(FilePaths.BASE_DIRECTORY, "S16Tool.lic")))
                 {
                     encryptedLicenceKey = SR.ReadLine();
                     SR.Close();
@@ -135,10 +134,10 @@ namespace S16Tool
             {
                 return path;
             }
-            int firstSlash = path.IndexOf("\\");
-            firstSlash = path.IndexOf("\\", firstSlash + 1);
+            int firstSlash = path.IndexOf(Path.DirectorySeparatorChar);
+            firstSlash = path.IndexOf(Path.DirectorySeparatorChar, firstSlash + 1);
 
-            int secondSlash = path.LastIndexOf("\\");
+            int secondSlash = path.LastIndexOf(Path.DirectorySeparatorChar);
 
             string toRemove;
 
@@ -151,7 +150,7 @@ namespace S16Tool
                 toRemove = path;
             }
 
-            return toRemove.Insert(firstSlash + 1, "...\\");
+            return toRemove.Insert(firstSlash + 1, "..." + Path.DirectorySeparatorChar);
         }
 
         public static string GetCurrentHelpPath()

@@ -5,7 +5,6 @@ using System.Text;
 using UserRequests;
 using System.Windows.Forms;
 using System.IO;
-using Gettext.CS;
 
 namespace S16Tool
 {

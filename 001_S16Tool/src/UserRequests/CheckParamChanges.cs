@@ -1,6 +1,5 @@
 namespace UserRequests
 {
-    using UserParameters;
 
     public sealed class CheckParamChanges : ParametersRead
     {

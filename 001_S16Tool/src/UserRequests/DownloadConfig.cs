@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using S16Tool;
-using S16Tool.IoFileProcessor;
 using System.Xml.XPath;
 
 namespace UserRequests
@@ -45,7 +44,7 @@ namespace UserRequests
 
             foreach (string fileName in FileManager.FileParameters.FileList)
             {
-                string retCode = fileTable.AddFile(itsConfigPath + @"\" + fileName, Memory.FileSystemMemory);
+                string retCode = fileTable.AddFile(System.IO.Path.Combine(itsConfigPath, fileName), Memory.FileSystemMemory);
                 if (retCode != "OK")
                 {
                     Log.General(retCode);

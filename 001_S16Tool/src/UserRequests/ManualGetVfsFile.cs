@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using S16Tool.Remote;
 using S16Tool;
 
 namespace UserRequests
@@ -11,14 +10,14 @@ namespace UserRequests
         private readonly string itsRemotePath;
         private readonly string itsLocalPath;
         private readonly string itsLocalDirectory;
-        private readonly string DESTINATION_FOLDER = FilePaths.BASE_DIRECTORY + @"\VFS\";
+        private readonly string DESTINATION_FOLDER = Path.Combine(FilePaths.BASE_DIRECTORY, "VFS");
 
         public ManualGetVfsFile(string router, string target)
             : base (router, target)
         {
             itsRemotePath = router + "://" + target + "\0";
-            itsLocalPath = DESTINATION_FOLDER + router + @"\" + target;
-            itsLocalDirectory = DESTINATION_FOLDER + router;
+            itsLocalPath = Path.Combine(DESTINATION_FOLDER, router, target);
+            itsLocalDirectory = Path.Combine(DESTINATION_FOLDER, router);
         }
 
         public String OutputPath

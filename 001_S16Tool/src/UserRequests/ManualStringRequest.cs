@@ -1,7 +1,6 @@
 using S16Tool;
 using System;
 using System.Collections.Generic;
-using S16Tool.Remote;
 
 namespace UserRequests
 {

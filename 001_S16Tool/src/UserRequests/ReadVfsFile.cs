@@ -1,4 +1,3 @@
-using S16Tool.Remote;
 using S16Tool;
 
 namespace UserRequests

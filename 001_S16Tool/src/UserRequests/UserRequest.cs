@@ -50,6 +50,8 @@ namespace UserRequests
         OPERATION_OK                = 0,
         OPERATION_ERROR             = 1,
         OPERATION_ERROR_LOCAL_PARAM = 2,
+        // No device sends it; it only selects the log text of an error answer without text.
+        UNKNOWN                     = 0xFF,
         OPERATION_ERROR_UNIMPLEMENTED = 3
     }
 }

@@ -1,6 +1,5 @@
 using S16Tool;
 using System.Collections.Generic;
-using S16Tool.Remote;
 
 namespace UserRequests
 {

@@ -37,7 +37,7 @@ namespace S16Tool.Lines
       ValueUI = new TextBox();
       ValueUI.Font = Fonts.f1;
       ValueUI.ForeColor = System.Drawing.Color.Black;
-      ValueUI.BackColor = S16Tool.Properties.Colors.controlBackground;
+      ValueUI.BackColor = Colors.controlBackground;
       // Each control is placed right of the previous one, so the title width sets the row's
       // horizontal layout.
       ValueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);

@@ -29,7 +29,7 @@ namespace S16Tool.Lines
       valueUI.Text = value.ToString();
       valueUI.Font = Fonts.f1;
       valueUI.ForeColor = System.Drawing.Color.Black;
-      valueUI.BackColor = S16Tool.Properties.Colors.controlBackground;
+      valueUI.BackColor = Colors.controlBackground;
       valueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
       valueUI.Width = 150;
       valueUI.GotFocus += ValueUI_GotFocus;

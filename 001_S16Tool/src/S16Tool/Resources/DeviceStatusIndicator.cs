@@ -50,7 +50,7 @@ namespace S16Tool.Resources
                     case 0: StatusIcon.Visible = false;
                         toolTip1.Active = false;
                         break;
-                    case statusValue.stop: StatusIcon.Image = StopImage;
+                    case statusValue.Error: StatusIcon.Image = StopImage;
                         StatusIcon.Visible = true;
                         // The tooltip is only updated when a message is given; a null message
                         // leaves the previous tooltip text and active state in place.
@@ -58,15 +58,15 @@ namespace S16Tool.Resources
                         {
                             toolTip1.SetToolTip(StatusIcon, value.error);
                             toolTip1.ToolTipIcon = ToolTipIcon.Error;
-                            toolTip1.ToolTipTitle = S16Tool.SystemFunctions.Strings.T("Error");
+                            toolTip1.ToolTipTitle = Strings.T("Error");
                             toolTip1.Active = true;
                         }
                         break;
-                    case statusValue.warning: StatusIcon.Image = WarningImage;
+                    case statusValue.Warning: StatusIcon.Image = WarningImage;
                         StatusIcon.Visible = true;
                         if (value.warning != null)
                         {
-                            toolTip1.ToolTipTitle = S16Tool.SystemFunctions.Strings.T("Warning");
+                            toolTip1.ToolTipTitle = Strings.T("Warning");
                             toolTip1.SetToolTip(StatusIcon, value.warning);
                             toolTip1.ToolTipIcon = ToolTipIcon.Warning;
                             toolTip1.Active = true;

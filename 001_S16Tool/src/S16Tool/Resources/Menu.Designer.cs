@@ -1,6 +1,5 @@
 namespace S16Tool.Resources
 {
-    using Sat16ToolEngine.Common;
 
     partial class Menu
     {

@@ -1,7 +1,6 @@
 namespace S16Tool.Resources
 {
     using S16Tool.Properties;
-    using Sat16ToolEngine.Common;
     using System;
     using System.Drawing;
     using System.Linq;
