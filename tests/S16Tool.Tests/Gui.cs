@@ -96,6 +96,67 @@ namespace S16Tool.Tests
             });
         }
 
+        /// <summary>
+        /// The device stand-in, one for the whole run: a EuroGateway with two S16 devices.
+        /// </summary>
+        public static readonly Lazy<DeviceStandIn.StandIn> Device = new Lazy<DeviceStandIn.StandIn>(() =>
+        {
+            var device = new DeviceStandIn.StandIn(2, null, 1000, 2, false, true);
+            device.Start();
+            return device;
+        });
+
+        /// <summary>
+        /// Opens the EuroGateway mode, discovers the stand-in by its address and connects to the
+        /// first device; returns once the parameters page of its description is shown.
+        /// </summary>
+        public static MainForm ConnectToStandIn(params string[] args)
+        {
+            Device.Value.GetType();
+            MainForm form = Start(args);
+            ClickTile(form, "EuroGateway mode");
+            Run(() =>
+            {
+                var ip = (S16Tool.Lines.IpAddressLine)form.itsConnectionPage.FindFirstLineByName("euroGatewayIp");
+                ip.IpAddress = System.Net.IPAddress.Loopback;
+                ClickButton(form.connection_container, "Discover");
+            });
+            WaitFor(() => FindButton(form.connection_container, "Connect").Enabled);
+            Run(() => ClickButton(form.connection_container, "Connect"));
+            WaitFor(() => form.itsCurrentPage == form.itsParamPage && form.programState == Status.Running
+                && form.itsParamPage.FindFirstLineByName("iPar") != null);
+            return form;
+        }
+
+        /// <summary>
+        /// The text an on-line line shows (its value can only be written).
+        /// </summary>
+        public static string Shown(FunctionPage page, string lineName)
+        {
+            Line line = page.FindFirstLineByName(lineName);
+            var box = (TextBox)line.GetType().GetField("ValueUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(line);
+            return box.Text;
+        }
+
+        public static Button FindButton(Control parent, string text)
+        {
+            return All<Button>(parent).FirstOrDefault(x => x.Text == text);
+        }
+
+        public static void ClickButton(Control parent, string text)
+        {
+            FindButton(parent, text).PerformClick();
+        }
+
+        public static IEnumerable<T> All<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T) yield return (T)child;
+                foreach (T found in All<T>(child)) yield return found;
+            }
+        }
+
         public static T Find<T>(Control parent) where T : Control
         {
             foreach (Control child in parent.Controls)
