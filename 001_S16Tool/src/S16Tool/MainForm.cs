@@ -28,6 +28,10 @@ namespace S16Tool
         /// Takes over the dialogs when set, so that tests are not blocked by a modal box.
         /// </summary>
         internal static Func<string, string, MessageBoxButtons, MessageBoxIcon, DialogResult> DialogSink;
+        /// <summary>
+        /// Takes over the modal file, folder and print preview dialogs when set, for the same reason.
+        /// </summary>
+        internal static Func<object, DialogResult> ModalSink;
 
         public AppMode itsAppMode;
         public Page itsCurrentPage;
@@ -473,8 +477,20 @@ namespace S16Tool
                     page.Print(ref area, e);
                 };
                 preview.Document = document;
-                preview.ShowDialog(this);
+                ShowModal(preview);
             }
+        }
+
+        /// <summary>
+        /// Shows a file, folder or print preview dialog over the window.
+        /// </summary>
+        internal DialogResult ShowModal(object dialog)
+        {
+            if (ModalSink != null)
+            {
+                return ModalSink(dialog);
+            }
+            return (dialog is CommonDialog) ? ((CommonDialog)dialog).ShowDialog(this) : ((Form)dialog).ShowDialog(this);
         }
 
         #endregion
