@@ -83,9 +83,7 @@ namespace S16Tool
             // 
             // page containers: hidden until their page is shown
             // 
-            foreach (System.Windows.Forms.Panel container in new[] { this.connection_container, this.devinfo_container,
-                this.param_container, this.settings_container, this.online_container, this.events_container,
-                this.help_container, this.advanced_container, this.corrections_container })
+            foreach (System.Windows.Forms.Panel container in this.PageContainers)
             {
                 container.AutoScroll = true;
                 container.BackColor = System.Drawing.Color.White;
@@ -152,7 +150,8 @@ namespace S16Tool
             // 
             // page_name
             // 
-            this.page_name.AutoSize = true;
+            this.page_name.AutoSize = false;
+            this.page_name.Size = new System.Drawing.Size(600, 30);
             this.page_name.Font = new System.Drawing.Font("Verdana", 16F, System.Drawing.FontStyle.Bold);
             this.page_name.ForeColor = Colors.seltelorRed;
             this.page_name.Location = new System.Drawing.Point(UIParameters.MAIN_MARGIN, 15);
@@ -186,6 +185,7 @@ namespace S16Tool
             // 
             this.pictureBack.Image = global::S16Tool.Properties.Resources._3nyilas_keskeny_20x9_255;
             this.pictureBack.MouseEnterImage = global::S16Tool.Properties.Resources._3nyilas_keskeny_20x9_182_41_41;
+            this.pictureBack.Location = new System.Drawing.Point(20, 395);
             this.pictureBack.Size = new System.Drawing.Size(20, 9);
             this.pictureBack.Cursor = System.Windows.Forms.Cursors.Hand;
             this.pictureBack.Visible = false;
@@ -196,6 +196,7 @@ namespace S16Tool
             this.actualMessage.AutoSize = true;
             this.actualMessage.BackColor = System.Drawing.Color.Transparent;
             this.actualMessage.Font = Fonts.f1;
+            this.actualMessage.Location = new System.Drawing.Point(60, 392);
             // 
             // StatusStrip
             // 

@@ -220,6 +220,15 @@ namespace S16Tool
             set { flag_en.Visible = flag_hu.Visible = value; }
         }
 
+        private Panel[] PageContainers
+        {
+            get
+            {
+                return new[] { connection_container, devinfo_container, param_container, settings_container,
+                    online_container, events_container, help_container, advanced_container, corrections_container };
+            }
+        }
+
         public bool MainContentVisible
         {
             set { page_name.Visible = value; }
@@ -254,12 +263,9 @@ namespace S16Tool
             logo.Location = new Point(25, 5);
             menu.Location = new Point(6, logo.Bottom + 5);
             page_name.Location = new Point(UIParameters.MAIN_MARGIN, 15);
-            foreach (Control container in main_container.Controls)
+            foreach (Panel container in PageContainers)
             {
-                if (container is Panel)
-                {
-                    container.Location = new Point(0, UIParameters.H1_MARGIN);
-                }
+                container.Location = new Point(0, UIParameters.H1_MARGIN);
             }
             pictureBack.Location = new Point(logo.Right + 8, logo.Top + 5);
             actualMessage.Location = new Point(main_container.Left + 300, main_container.Top + 25);
@@ -288,6 +294,7 @@ namespace S16Tool
             {
                 page.Resize(width, pageHeight);
             }
+            Invalidate(true);
         }
 
         /// <summary>
@@ -431,12 +438,9 @@ namespace S16Tool
             DestroyConfigUI();
             itsConnectionPage.Remove();
             itsAdvancedPage.Remove();
-            foreach (Control container in main_container.Controls)
+            foreach (Panel container in PageContainers)
             {
-                if (container is Panel)
-                {
-                    container.Visible = false;
-                }
+                container.Visible = false;
             }
             startpage_container.Visible = true;
             itsTerminal?.Close();
