@@ -294,7 +294,6 @@ namespace S16Tool
             {
                 page.Resize(width, pageHeight);
             }
-            Invalidate(true);
         }
 
         /// <summary>
