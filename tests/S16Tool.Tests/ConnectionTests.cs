@@ -31,6 +31,7 @@ namespace S16Tool.Tests
         {
             Gui.Device.Value.GetType();
             MainForm form = Gui.Start("127.0.0.1", "2");
+            Gui.ClickTile(form, "EuroGateway mode");
             Gui.WaitFor(() => form.itsAppMode is EuroGatewayMode && Gui.FindButton(form.connection_container, "Connect") != null
                 && Gui.FindButton(form.connection_container, "Connect").Enabled);
             Gui.Run(() => Gui.ClickButton(form.connection_container, "Connect"));

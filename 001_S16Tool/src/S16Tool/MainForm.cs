@@ -67,7 +67,8 @@ namespace S16Tool
         #region constructors destructor
 
         /// <summary>
-        /// The arguments may name a EuroGateway and a device behind it: "&lt;ip address&gt; [device id]".
+        /// The arguments may name the EuroGateway and the device behind it that the EuroGateway mode
+        /// looks for: "&lt;ip address&gt; [device id]".
         /// </summary>
         public MainForm(string[] args)
         {
@@ -339,10 +340,6 @@ namespace S16Tool
             var start = new StartMode(this);
             itsAppMode = start;
             start.Validate();
-            if (!srHmiAddress.Equals(IPAddress.Any))
-            {
-                OnStartPageButtonClicked(new EuroGatewayMode(this));
-            }
         }
 
         /// <summary>
