@@ -75,7 +75,7 @@ namespace S16Tool
                     }
                 }
             }
-            catch(IOException exc)
+            catch(System.Exception exc) when (exc is IOException || exc is System.UnauthorizedAccessException)
             {
                 Log.General(exc.Message);
                 return false;
@@ -160,7 +160,7 @@ namespace S16Tool
         public void CreateUI()
         {
             parent.SuspendLayout();
-            noEventsTitle.Visible = false;
+            noEventsTitle.Visible = eventList.Count == 0;
             foreach (var evrow in eventList)
             {
                 evrow.CreateUI();
