@@ -160,7 +160,7 @@ namespace S16Tool
         public void CreateUI()
         {
             parent.SuspendLayout();
-            noEventsTitle.Visible = eventList.Count == 0;
+            noEventsTitle.Visible = false;
             foreach (var evrow in eventList)
             {
                 evrow.CreateUI();

@@ -90,7 +90,11 @@ namespace S16Tool
                     });
                 }
             }
-            events.CreateUI();
+            // Without rows the list keeps the "No events" title that Clear showed.
+            if (events.NumberOfEvents > 0)
+            {
+                events.CreateUI();
+            }
         }
 
         /// <summary>
