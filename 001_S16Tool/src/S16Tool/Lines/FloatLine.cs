@@ -235,7 +235,8 @@ namespace S16Tool.Lines {
 		
 		public override void SetDeviceValueUI() {
 			if(DeviceValueUI == null) {return;}
-			deviceValue = val;
+			// The device holds the value as SerializeValue sent it, rounded to digits.
+			deviceValue = float.Parse(ValueString, CultureInfo.InvariantCulture);
 			DeviceValueUI.Text = ValueUI.Text;
 		}
 		
