@@ -28,8 +28,9 @@ namespace S16Tool
 
 		public override void Invalidate()
 		{
-			base.Invalidate();
+			// Disposed first: the base clears the main window's device list.
 			ui.itsDeviceList.Dispose();
+			base.Invalidate();
 		}
 
 		protected override void CreateStaticPages()
