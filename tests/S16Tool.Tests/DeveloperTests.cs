@@ -191,7 +191,7 @@ namespace S16Tool.Tests
                     && form.itsParamPage.FindFirstLineByName("iPar") != null);
                 Download(form, "configpath", broken, null);
                 Gui.WaitFor(() => LogText(form, "ui_Log").Contains(Path.Combine(broken, "Font.pcf")));
-                Assert.Contains("Error: The operation has failed: Downloading", Gui.Dialogs);
+                Assert.Contains("Error: The operation has failed", Gui.Dialogs);
             }
             finally
             {

@@ -28,9 +28,8 @@ namespace S16Tool
 
 		public override void Invalidate()
 		{
-			// Disposed first: the base clears the main window's device list.
-			ui.itsDeviceList.Dispose();
 			base.Invalidate();
+			ui.itsDeviceList.Dispose();
 		}
 
 		protected override void CreateStaticPages()

@@ -262,10 +262,22 @@ namespace S16Tool
         {
             if (!request.Successful)
             {
-                Error(request.ErrorMessage != "" ? request.ErrorMessage
-                    : Strings.T("The operation has failed: {0}", request.InProgressMessage));
+                Error(FailureText(request));
             }
             return request.Successful;
+        }
+
+        /// <summary>
+        /// The text the device sent with the error, else what the request was doing.
+        /// </summary>
+        private static string FailureText(UserRequest request)
+        {
+            if (request.ErrorMessage != "")
+            {
+                return request.ErrorMessage;
+            }
+            return (request.InProgressMessage != "") ? Strings.T("The operation has failed: {0}", request.InProgressMessage)
+                                                     : Strings.T("The operation has failed");
         }
 
         #endregion

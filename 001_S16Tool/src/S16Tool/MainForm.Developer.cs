@@ -151,8 +151,7 @@ namespace S16Tool
             }
             if (!request.Successful)
             {
-                response = request.ErrorMessage != "" ? request.ErrorMessage
-                    : Strings.T("The operation has failed: {0}", request.InProgressMessage);
+                response = FailureText(request);
             }
             itsTerminal.AddMessage(response);
         }

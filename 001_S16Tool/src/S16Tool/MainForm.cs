@@ -442,7 +442,6 @@ namespace S16Tool
             itsTerminal?.Close();
             DeviceInformationGui.ClearValues(itsDeviceInformationPage);
             SetDisplayTexts("", Color.Black, null);
-            itsDeviceList = null;
         }
 
         /// <summary>

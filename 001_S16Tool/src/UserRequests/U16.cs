@@ -270,14 +270,6 @@ namespace UserRequests
             }
         }
 
-        public override string InProgressMessage
-        {
-            get
-            {
-                return S16Tool.Strings.T("Downloading");
-            }
-        }
-
         /// <summary>
         /// Order matters: the file is written first and then checksummed against the bytes actually
         /// read from disk. A transfer that failed silently is caught only by the final
