@@ -41,7 +41,6 @@ namespace S16Tool
 
         public bool ButtonsEnabled
         {
-            get { return itsButtons[0].Enabled; }
             set
             {
                 foreach (BigButton button in itsButtons)
