@@ -75,7 +75,7 @@ namespace S16Tool.Tests
             Control box = Gui.Run(() => form.itsAdvancedPage.FindFunctionByName("fsPerformance").BoxUI);
             Gui.Run(() => Gui.ClickButton(box, "Reset"));
             Gui.WaitFor(() => Idle(form) && total() < before);
-            MainForm.ModalSink = dialog => Answer(dialog, file);
+            Gui.AnswerDialogs(file);
             try
             {
                 Gui.Run(() => Gui.ClickButton(box, "Export"));
@@ -232,7 +232,7 @@ namespace S16Tool.Tests
                 form.itsAppMode = mode;
                 mode.Validate();
             });
-            MainForm.ModalSink = dialog => Answer(dialog, dialog is FolderBrowserDialog ? ConfigFolder("SAMPLE_CFG") : LoaderFile(0xAD));
+            Gui.AnswerDialogs(ConfigFolder("SAMPLE_CFG"), LoaderFile(0xAD));
             try
             {
                 Gui.Run(() =>
@@ -391,7 +391,7 @@ namespace S16Tool.Tests
             Func<string, string, MessageBoxButtons, MessageBoxIcon, DialogResult> sink = MainForm.DialogSink;
             float percent = -1;
             int dialogs = Gui.Dialogs.Count;
-            MainForm.ModalSink = dialog => Answer(dialog, path);
+            Gui.AnswerDialogs(path);
             MainForm.DialogSink = (text, caption, buttons, icon) =>
             {
                 if (text == success)
@@ -417,19 +417,6 @@ namespace S16Tool.Tests
                 MainForm.DialogSink = sink;
             }
             return percent;
-        }
-
-        static DialogResult Answer(object dialog, string path)
-        {
-            if (dialog is FolderBrowserDialog)
-            {
-                ((FolderBrowserDialog)dialog).SelectedPath = path;
-            }
-            else
-            {
-                ((FileDialog)dialog).FileName = path;
-            }
-            return DialogResult.OK;
         }
 
         /// <summary>

@@ -77,20 +77,17 @@ namespace S16Tool.Tests
             MainForm.ModalSink = dialog =>
             {
                 // No printer is installed here, so the pages are drawn as the preview would draw them.
-                PrintDocument document = ((PrintPreviewDialog)dialog).Document;
-                documents.Add(document.DocumentName);
-                MethodInfo printPage = typeof(PrintDocument).GetMethod("OnPrintPage", PRIVATE);
+                documents.Add(((PrintPreviewDialog)dialog).Document.DocumentName);
                 using (var bitmap = new Bitmap(850, 1100))
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    PrintPageEventArgs e;
+                    bool more;
                     do
                     {
-                        e = new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), null);
-                        printPage.Invoke(document, new object[] { e });
+                        more = Gui.DrawPreviewPage(dialog, graphics);
                         pages++;
                     }
-                    while (e.HasMorePages && pages < 10);
+                    while (more && pages < 10);
                 }
                 return DialogResult.OK;
             };

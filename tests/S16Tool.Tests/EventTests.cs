@@ -89,7 +89,7 @@ namespace S16Tool.Tests
             {
                 Page current = form.itsCurrentPage;
                 Assert.True(form.menu.print_menu.Visible);
-                Click(form.menu.print_menu);
+                Gui.Click(form.menu.print_menu);
                 Assert.Same(current, form.itsCurrentPage);
                 return Application.OpenForms.OfType<LedTitleForm>().Single();
             });
@@ -148,7 +148,7 @@ namespace S16Tool.Tests
         static MainForm OpenEventPage()
         {
             MainForm form = Gui.ConnectToStandIn();
-            WaitForRequest(form, () => Click(form.menu.menu_5));
+            WaitForRequest(form, () => Gui.Click(form.menu.menu_5));
             Gui.Run(() => Assert.Same(form.itsEventPage, form.itsCurrentPage));
             return form;
         }
@@ -171,7 +171,7 @@ namespace S16Tool.Tests
 
         static void Request(MainForm form, string button)
         {
-            WaitForRequest(form, () => Click(Gui.All<Label>(form.itsButtonBox).Single(x => x.Text == button)));
+            WaitForRequest(form, () => Gui.Click(Gui.All<Label>(form.itsButtonBox).Single(x => x.Text == button)));
         }
 
         /// <summary>
@@ -193,17 +193,8 @@ namespace S16Tool.Tests
 
         static void Export(MainForm form, string file)
         {
-            MainForm.ModalSink = dialog =>
-            {
-                ((SaveFileDialog)dialog).FileName = file;
-                return DialogResult.OK;
-            };
-            Gui.Run(() => Click(Gui.All<Label>(form.itsButtonBox).Single(x => x.Text == "Export to file")));
-        }
-
-        static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+            Gui.AnswerDialogs(file);
+            Gui.Run(() => Gui.Click(Gui.All<Label>(form.itsButtonBox).Single(x => x.Text == "Export to file")));
         }
 
         static EventRowControl[] Rows(MainForm form)

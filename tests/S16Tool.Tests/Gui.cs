@@ -138,6 +138,48 @@ namespace S16Tool.Tests
             return box.Text;
         }
 
+        /// <summary>
+        /// Clicks a control as the mouse does.
+        /// </summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Answers the next file and folder dialogs of the window with the path, or the file
+        /// dialogs with a path of their own.
+        /// </summary>
+        public static void AnswerDialogs(string path, string filePath = null)
+        {
+            MainForm.ModalSink = dialog =>
+            {
+                if (dialog is FolderBrowserDialog)
+                {
+                    ((FolderBrowserDialog)dialog).SelectedPath = path;
+                }
+                else
+                {
+                    ((FileDialog)dialog).FileName = filePath ?? path;
+                }
+                return DialogResult.OK;
+            };
+        }
+
+        /// <summary>
+        /// Draws the next page of a print preview's document, as the preview would with a printer;
+        /// true if more pages follow.
+        /// </summary>
+        public static bool DrawPreviewPage(object dialog, System.Drawing.Graphics graphics)
+        {
+            var e = new System.Drawing.Printing.PrintPageEventArgs(graphics, new System.Drawing.Rectangle(50, 50, 750, 1000),
+                new System.Drawing.Rectangle(0, 0, 850, 1100), null);
+            typeof(System.Drawing.Printing.PrintDocument).GetMethod("OnPrintPage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(((PrintPreviewDialog)dialog).Document, new object[] { e });
+            return e.HasMorePages;
+        }
+
         public static Button FindButton(Control parent, string text)
         {
             return All<Button>(parent).FirstOrDefault(x => x.Text == text);

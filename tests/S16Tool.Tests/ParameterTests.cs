@@ -115,7 +115,7 @@ namespace S16Tool.Tests
                     string loaded = iPar.ValueString;
                     File.WriteAllBytes(path, Parameters.Serialize(form.deviceInfo, form.itsParamPage.GetAllParameters()));
                     form.itsParamPage.RestoreDeviceValue();
-                    AnswerFileDialog(path);
+                    Gui.AnswerDialogs(path);
                     Press(form.itsButtonBox, "Load from file");
                     Assert.Equal(loaded, iPar.ValueString);
                     Assert.Equal(device, iPar.DeviceValueString);
@@ -147,7 +147,7 @@ namespace S16Tool.Tests
                 Gui.Run(() =>
                 {
                     form.itsParamPage.FindFirstLineByName("iPar").ValueString = "61";
-                    AnswerFileDialog(path);
+                    Gui.AnswerDialogs(path);
                     Press(form.itsButtonBox, "Save to file");
                 });
                 byte[] file = File.ReadAllBytes(path);
@@ -175,10 +175,7 @@ namespace S16Tool.Tests
                 using (Graphics graphics = Graphics.FromImage(page))
                 {
                     graphics.Clear(Color.White);
-                    var e = new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), null);
-                    typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(((PrintPreviewDialog)dialog).Document, new object[] { e });
-                    morePages = e.HasMorePages;
+                    morePages = Gui.DrawPreviewPage(dialog, graphics);
                 }
                 return DialogResult.OK;
             };
@@ -237,7 +234,7 @@ namespace S16Tool.Tests
                     Assert.Same(form.itsParamPage, form.itsCurrentPage);
                     Assert.StartsWith("SAMPLE_CFG ", form.StatusStrip.Items[0].Text);
                     Assert.False(Gui.All<BigButton>(form.menu).First(x => x.ButtonText == "Set parameters").Visible);
-                    AnswerFileDialog(path);
+                    Gui.AnswerDialogs(path);
                     Press(form.itsButtonBox, "Save to file");
                 });
                 Assert.Equal(DefaultFile(), File.ReadAllBytes(path));
@@ -286,15 +283,6 @@ namespace S16Tool.Tests
             file.AddRange(new byte[94]);
             file.AddRange(new byte[] { 10, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0xC0, 0x3F, 1, 0, 0, 0, 2, 0, 0, 0, 0xAB, 0x68 });
             return file.ToArray();
-        }
-
-        static void AnswerFileDialog(string path)
-        {
-            MainForm.ModalSink = dialog =>
-            {
-                ((FileDialog)dialog).FileName = path;
-                return DialogResult.OK;
-            };
         }
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace S16Tool.Tests
                 Assert.True(form.connection_container.Visible);
                 Assert.True(form.pictureBack.Visible);
             });
-            Gui.Run(() => form.pictureBack.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(form.pictureBack, new object[] { System.EventArgs.Empty }));
+            Gui.Run(() => Gui.Click(form.pictureBack));
             Gui.Run(() =>
             {
                 Assert.IsType<StartMode>(form.itsAppMode);
@@ -46,10 +45,10 @@ namespace S16Tool.Tests
             MainForm form = Gui.Start();
             try
             {
-                Gui.Run(() => Click(form, "flag_hu"));
+                Gui.Run(() => Gui.Click(form.Controls.Find("flag_hu", true).First()));
                 Assert.Equal("hu", Strings.Culture.Name);
                 Assert.Contains(form.startpage_container.Controls.OfType<S16Tool.Resources.ModeButton>(), x => x.Title == "USB kapcsolat");
-                Gui.Run(() => Click(form, "flag_en"));
+                Gui.Run(() => Gui.Click(form.Controls.Find("flag_en", true).First()));
                 Assert.Contains(form.startpage_container.Controls.OfType<S16Tool.Resources.ModeButton>(), x => x.Title == "USB connection");
             }
             finally
@@ -85,13 +84,6 @@ namespace S16Tool.Tests
             Assert.Contains("log file test", File.ReadAllText(log));
             string errorLog = Log.StopOnCriticalErrorAndCreateErrorLog(new System.InvalidOperationException("crash test"));
             Assert.Contains("crash test", File.ReadAllText(errorLog));
-        }
-
-        static void Click(MainForm form, string name)
-        {
-            Control control = form.Controls.Find(name, true).First();
-            control.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(control, new object[] { System.EventArgs.Empty });
         }
     }
 }
