@@ -257,6 +257,64 @@ namespace S16Tool.Tests
         }
 
         [Fact]
+        public void ANumberTooLargeForItsTypeIsReportedOutOfRangeWhenTheBoxIsLeft()
+        {
+            var lines = new Line[]
+            {
+                new IntegerLine("i", 0, 9, 1, 5, 1, 1, 0),
+                new HexadecimalIntegerLine("h", 0, 0xFF, 1, 5),
+                new AdvancedIntegerLine("a", "a", 0, 9, 1, 5),
+                new FloatLine("f", 0, 9, -1, 5, 305, 1, 0)
+            };
+            string[] typed = { "99999999999", "123456789", "99999999999", "1e39" };
+            Gui.Run(() =>
+            {
+                var fieldset = new ParFieldset("f", true) { parent = new Panel { Width = 800 } };
+                foreach (Line line in lines) fieldset.AddLine(line);
+                fieldset.CreateUI(0);
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    string before = lines[i].ValueString;
+                    lock (Gui.Dialogs) Gui.Dialogs.Clear();
+                    TypeAndLeave(lines[i], typed[i]);
+                    Assert.Equal(new[] { "Invalid value: The given value is out of range" }, Gui.Dialogs);
+                    Assert.Equal(before, lines[i].ValueString);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheHexadecimalLineTakesItsDecimalDefaultAndItsDeviceValueBack()
+        {
+            var line = new HexadecimalIntegerLine("h", 0, 0xFFFF, 1, 300);
+            Gui.Run(() =>
+            {
+                var fieldset = new ParFieldset("f", true) { parent = new Panel { Width = 800 } };
+                fieldset.AddLine(line);
+                line.SetDefault();
+                fieldset.CreateUI(0);
+                line.DeviceValueString = "26";
+                line.SetDefault();
+                Assert.Equal("300", line.ValueString);
+                Assert.True(line.Changed);
+                fieldset.RestoreDeviceValue();
+                Assert.Equal("26", line.ValueString);
+                Assert.False(line.Changed);
+            });
+        }
+
+        /// <summary>
+        /// Types the text into the line's value box between getting focus and leaving it.
+        /// </summary>
+        static void TypeAndLeave(Line line, string text)
+        {
+            var box = (TextBox)line.GetType().GetField("ValueUI", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(line);
+            typeof(Control).GetMethod("OnGotFocus", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+            box.Text = text;
+            typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
         public void ComparersOrderTheFileByTypeAndIndexAndThePageByOrderFirst()
         {
             var lines = new List<Line>

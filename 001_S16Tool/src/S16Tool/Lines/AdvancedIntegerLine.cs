@@ -116,6 +116,12 @@ namespace S16Tool.Lines
         ValueUI.Text = prev_value;
         return;
       }
+      catch (OverflowException)
+      {
+        MainForm.FormatError(Strings.T("The given value is out of range"));
+        ValueUI.Text = prev_value;
+        return;
+      }
       if (i < min || i > max)
       {
         MainForm.FormatError(Strings.T("The given value is out of range"));

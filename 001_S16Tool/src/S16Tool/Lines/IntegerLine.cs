@@ -97,6 +97,11 @@ namespace S16Tool.Lines {
 				ValueUI.Text = prev_value;
 				return;
 			}
+			catch(OverflowException) {
+				MainForm.FormatError(Strings.T("The given value is out of range"));
+				ValueUI.Text = prev_value;
+				return;
+			}
 			
 			if(n < min || n > max) {
 				MainForm.FormatError(Strings.T("The given value is out of range"));
