@@ -26,13 +26,17 @@ namespace S16Tool.Lines
 
     public override string ValueString
     {
-      // The getter returns decimal text, while the setter expects hexadecimal digits.
+      // The getter returns decimal text. The setter takes decimal text, or hexadecimal digits
+      // after a 0x prefix as the device box shows them.
       get { return val.ToString(); }
       set
       {
         if (Order != 0 && parent.Active)
         {
-          this.val = Int32.Parse(value.Substring(ValueUI.Text.IndexOf('x') + 1), NumberStyles.HexNumber);
+          if (value.StartsWith("0x"))
+            this.val = Int32.Parse(value.Substring(2), NumberStyles.HexNumber);
+          else
+            this.val = Int32.Parse(value);
           if (ValueUI != null)
           {
             ValueUI.Text = "0x" + val.ToString("X2");
