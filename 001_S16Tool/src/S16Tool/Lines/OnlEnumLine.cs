@@ -35,9 +35,8 @@ namespace S16Tool.Lines {
 		public override string ValueString {
 			set {
 				int val = int.Parse(value);
-				// Only the first name is checked for emptiness, and a negative value would index
-				// out of range.
-				if(val < enums.Length && enums[0] != "") {
+				// Out-of-range or empty names fall back to the number.
+				if(val >= 0 && val < enums.Length && enums[val] != "") {
 					TextBoxText = enums[val];
 				}
 				else {
