@@ -273,6 +273,57 @@ namespace S16Tool.Tests
             Assert.Equal(new[] { "row0", "row1", "f", "e", "i" }, lines.Select(x => x.Name));
         }
 
+        [Fact]
+        public void ATextParameterKeepsTheLengthRangeOfTheDescriptor()
+        {
+            string text = Path.Combine(FilePaths.BASE_DIRECTORY, "TEXT_CFG_637504311670890000.xml");
+            Directory.CreateDirectory(FilePaths.BASE_DIRECTORY);
+            File.WriteAllText(text, File.ReadAllText(Path.Combine(DeviceStandIn.StandIn.DataDirectory(), "device.xml")).Replace("<par type=\"bool\"",
+                "<par type=\"text\" typeID=\"3005\" index=\"0\" name=\"tPar\" order=\"1\" default=\"abc\" min=\"2\" max=\"8\"/><par type=\"bool\""));
+            try
+            {
+                MainForm form = Gui.Start();
+                Gui.ClickTile(form, "Off-line mode");
+                Gui.Run(() =>
+                {
+                    Gui.All<ComboBox>(form.connection_container).First().SelectedIndex = Array.IndexOf(form.files, text);
+                    Gui.ClickButton(form.connection_container, "Open");
+                    Line tPar = form.itsParamPage.FindFirstLineByName("tPar");
+                    Assert.Equal("(2 - 8 chars)", ((Label)typeof(ParamLine).GetField("RangeUI", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tPar)).Text);
+                    var box = (TextBox)typeof(TextLine).GetField("ValueUI", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tPar);
+                    Assert.True(box.Focus());
+                    box.Text = "abcdefgh";
+                    form.itsParamPage.Parent.Focus();
+                    Assert.Equal("abcdefgh", tPar.ValueString);
+                });
+            }
+            finally
+            {
+                File.Delete(text);
+            }
+        }
+
+        [Fact]
+        public void AMatrixRowTakesAValueWithTheHighestBitSet()
+        {
+            Gui.Run(() =>
+            {
+                var matrix = new MatrixFieldset("mx", true) { parent = new Panel() };
+                matrix.AddColumn("c0", 0);
+                matrix.AddColumn("c31", 31);
+                matrix.AddRow("row", 0, 8, 0);
+                matrix.CreateUI(0);
+                Line row = matrix.lines[0];
+                row.ValueString = "2147483648";
+                Assert.Equal(new[] { false, true }, Gui.All<CheckBox>(matrix.BoxUI).Select(x => x.Checked));
+                byte[] value = BitConverter.GetBytes(0x80000000u);
+                row.DeserializeValue(value);
+                Assert.Equal("2147483648", row.DeviceValueString);
+                Assert.True(row.IsTheSameValue(value));
+                Assert.False(row.Changed);
+            });
+        }
+
         /// <summary>
         /// The default parameter file of the stand-in's descriptor (DEVICE.md Appendix C).
         /// </summary>

@@ -117,7 +117,7 @@ namespace S16Tool
 				// The text is meant to follow a caller's own prefix, so it starts with a comma.
 				errormessage = ", in line " + ex.LineNumber.ToString() + ": " + ex.Message;
 			}
-			catch (FormatException ex)
+			catch (Exception ex) when (ex is FormatException || ex is OverflowException)
 			{
 				// Thrown by the int and float parsing of attribute values.
 				errormessage = Environment.NewLine + ex.Message;
@@ -160,7 +160,7 @@ namespace S16Tool
 
             // device description name consists of up to 104 bytes
             data.AddRange(System.Text.Encoding.UTF8.GetBytes(config));
-            data.AddRange(new Byte[104 - config.Length]);
+            data.AddRange(new Byte[104 - System.Text.Encoding.UTF8.GetByteCount(config)]);
 
             return data.ToArray();
         }
@@ -567,6 +567,7 @@ namespace S16Tool
 					switch (type)
 					{						
 						case ItemType.integer: intMin = int.Parse(xml.Value); break;
+						case ItemType.text: intMin = int.Parse(xml.Value); break;
 						// Invariant culture, so "0.5" parses the same whatever the user's regional
 						// settings are.
 						case ItemType.floating: floatMin = float.Parse(xml.Value, System.Globalization.CultureInfo.InvariantCulture); break;
@@ -578,6 +579,7 @@ namespace S16Tool
 					switch (type)
 					{						
 						case ItemType.integer: intMax = int.Parse(xml.Value); break;
+						case ItemType.text: intMax = int.Parse(xml.Value); break;
 						case ItemType.floating: floatMax = float.Parse(xml.Value, System.Globalization.CultureInfo.InvariantCulture); break;
 						default: break;
 					}
@@ -779,8 +781,13 @@ namespace S16Tool
 			}
 
 			// The fieldset named in assignedTo has to have been created by an earlier mxid;
-			// otherwise the cast result is null and the next line throws.
+			// otherwise the description is refused.
 			MatrixFieldset fs = (MatrixFieldset)mf.itsParamPage.FindFunctionByName(fname);
+			if (fs == null)
+			{
+				error = "Unknown matrix in line " + xml.LineNumber.ToString() + ": \"" + fname + "\"";
+				return false;
+			}
 			fs.AddColumn(colName, index);
 			return true;
 		}
@@ -805,6 +812,11 @@ namespace S16Tool
 			}
 
 			MatrixFieldset fs = (MatrixFieldset)mf.itsParamPage.FindFunctionByName(fname);
+			if (fs == null)
+			{
+				error = "Unknown matrix in line " + xml.LineNumber.ToString() + ": \"" + fname + "\"";
+				return false;
+			}
 			fs.AddRow(name, _default, typeID, index);			
 			return true;
 		}

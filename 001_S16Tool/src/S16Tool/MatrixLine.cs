@@ -192,7 +192,7 @@ namespace S16Tool
                 {
                     int index = ((MatrixFieldset)parent).colIndexes[i];
                     if(amatrixrow != null)
-                        amatrixrow[i].Checked = (val & (uint)(1 << index)) == (1 << index);
+                        amatrixrow[i].Checked = (val & (uint)(1 << index)) == (uint)(1 << index);
                 }
             }
         }
@@ -221,7 +221,7 @@ namespace S16Tool
                     for (int i = 0; i < colsNum; i++)
                     {
                         int index = ((MatrixFieldset)parent).colIndexes[i];
-                        bool trueOrFalse = ((val & (uint)(1 << index)) == (1 << index));
+                        bool trueOrFalse = ((val & (uint)(1 << index)) == (uint)(1 << index));
                         // The baseline is updated before the box, so the CheckedChanged handler
                         // finds the two equal and does not mark the row as changed.
                         matrixDevice[i] = trueOrFalse;
@@ -233,7 +233,7 @@ namespace S16Tool
                     for (int i = 0; i < colsNum; i++)
                     {
                         int index = ((MatrixFieldset)parent).colIndexes[i];
-                        bool trueOrFalse = ((deviceValue & (uint)(1 << index)) == (1 << index));
+                        bool trueOrFalse = ((deviceValue & (uint)(1 << index)) == (uint)(1 << index));
                         matrixDevice[i] = trueOrFalse;
                     }
 
@@ -250,12 +250,12 @@ namespace S16Tool
 
         public override void DeserializeValue(byte[] value)
         {
-            DeviceValueString = BitConverter.ToInt32(value, 0).ToString();
+            DeviceValueString = BitConverter.ToUInt32(value, 0).ToString();
         }
 
         public override bool IsTheSameValue(byte[] value)
         {
-            return BitConverter.ToInt32(value, 0).ToString() == DeviceValueString;
+            return BitConverter.ToUInt32(value, 0).ToString() == DeviceValueString;
         }
 
         public override void SetDeviceValueUI()

@@ -49,9 +49,9 @@ namespace S16Tool
 
         public override byte[] SerializeValue()
         {
-            // ValueString must parse as an unsigned 32-bit number. The byte order is that of the
-            // machine running the tool.
-            return BitConverter.GetBytes(Convert.ToUInt32(ValueString));
+            // ValueString must parse as a signed 32-bit number, as DeserializeValue reads it back.
+            // The byte order is that of the machine running the tool.
+            return BitConverter.GetBytes(Convert.ToInt32(ValueString));
         }
 
         public override void DeserializeValue(byte[] value)
