@@ -166,10 +166,63 @@ namespace S16Tool.Tests
             });
             Assert.Equal(new[] { "305:12.5,-3.25", "8:70000", "3002:1,0,0" }, split);
 
+            // A marker at the end adds no chunk, and a one-byte last chunk is kept whole.
+            data.AddRange(new byte[] { 0xCD, 0xAB });
+            Assert.Equal(3, Online.SeparateTypes(data).Count);
+            data.Add(7);
+            Assert.Equal(new byte[] { 7 }, Online.SeparateTypes(data).Last());
+
             // A length that does not fit the chunk is refused.
             int badType;
             string[] badValues;
             Assert.False(Online.GetTypeAndFillValueList(new byte[] { 8, 0, 8, 0, 1, 2, 3, 4 }, out badType, out badValues));
+        }
+
+        [Fact]
+        public void FieldsetAddedAfterAMiddleOneIsRemovedIsPlacedBelowTheOthers()
+        {
+            Gui.Run(() =>
+            {
+                var page = new DeviceInformationPage(new Panel { Width = 600 });
+                foreach (string name in new[] { "a", "b", "c" })
+                {
+                    page.AddFunction(CheckBoxFieldset(name));
+                }
+                page.CreateUI();
+                page.RemoveFunctionByName("b");
+                page.AddFunction(CheckBoxFieldset("d"));
+                page.RefreshUI();
+                GroupBox[] boxes = page.functionList.Select(x => x.BoxUI).ToArray();
+                Assert.Equal(new[] { "a", "c", "d" }, page.functionList.Select(x => x.Name));
+                Assert.Equal(boxes[0].Bottom + UIParameters.FIELDGAP, boxes[1].Top);
+                Assert.Equal(boxes[1].Bottom + UIParameters.FIELDGAP, boxes[2].Top);
+            });
+        }
+
+        [Fact]
+        public void RangeBarSizedToZeroPaintsAgainOnceSized()
+        {
+            Gui.Run(() =>
+            {
+                using (var bar = new S16Tool.Resources.RangeBar { Maximum = 100, Value = 40 })
+                using (var bitmap = new Bitmap(200, 30))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    MethodInfo paint = typeof(S16Tool.Resources.RangeBar).GetMethod("OnPaint", PRIVATE);
+                    bar.Size = new Size(0, 20);
+                    paint.Invoke(bar, new object[] { new PaintEventArgs(graphics, Rectangle.Empty) });
+                    bar.Size = new Size(169, 0);
+                    bar.Size = new Size(169, 20);
+                    paint.Invoke(bar, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 169, 20)) });
+                }
+            });
+        }
+
+        static Fieldset CheckBoxFieldset(string name)
+        {
+            var fieldset = new AdvancedFieldset(name, name);
+            fieldset.AddLine(new S16Tool.Lines.CheckBoxLine(name, name, false));
+            return fieldset;
         }
 
         static string StationName(MainForm form)

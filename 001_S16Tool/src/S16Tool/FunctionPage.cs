@@ -165,10 +165,18 @@ namespace S16Tool
             }
 
             int extraSpace = fieldSet.Height;
+            int index = functionList.IndexOf(fieldSet);
             fieldSet.Remove();
             functionList.Remove(fieldSet);
-            // Gives back the removed fieldset's height, so fieldsets added later are placed right
-            // after the others.
+            // Moves the fieldsets below it up and gives back the removed fieldset's height, so
+            // fieldsets added later are placed right after the others.
+            for (int i = index; i < functionList.Count; i++)
+            {
+                if (functionList[i].BoxUI != null)
+                {
+                    functionList[i].BoxUI.Top -= extraSpace + UIParameters.FIELDGAP;
+                }
+            }
             yPos -= extraSpace + UIParameters.FIELDGAP;
         }
 

@@ -19,10 +19,11 @@ namespace S16Tool
             int i = -1;
 
             List<List<byte>> separatedTypeValues = new List<List<byte>>();
-            while (n < (onlineData.Count - 1))
+            while (oldN < onlineData.Count)
             {
                 // If no marker is left, n goes to the last index so the remaining bytes form the
                 // final chunk.
+                n = onlineData.Count - 1;
                 for (int j = oldN; j < (onlineData.Count - 1); j++)
                 {
                     if ((onlineData[j] == 0xCD) & (onlineData[j + 1] == 0xAB))

@@ -143,6 +143,12 @@ namespace S16Tool.Resources
 
         void RangeBar_SizeChanged(object sender, EventArgs e)
         {
+            // A zero width or height leaves no gradient to build, so the brushes of the last size
+            // are kept until the control has a size again.
+            if (Width == 0 || Height == 0)
+            {
+                return;
+            }
             // The old brushes are released before new ones replace them, because GDI+ brushes hold
             // native resources.
             DisposeBrushes();
@@ -173,6 +179,20 @@ namespace S16Tool.Resources
             rightMiddleBrush.Dispose();
             rightBrush.Dispose();
             verticalBrush.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisposeBrushes();
+                upperPen.Dispose();
+                leftPen.Dispose();
+                lowerPen.Dispose();
+                rightPen.Dispose();
+                whitePen.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }
