@@ -61,9 +61,8 @@ namespace S16Tool
             XmlConfig xmlConfig = prot.Config;
             CheckConfigAttributes(xmlConfig);
             DateTime date;
-            // TryParse uses the current culture, so the same date text can pass on one machine and
-            // fail on another.
-            if (!DateTime.TryParse(xmlConfig.Date, out date))
+            // The invariant culture reads the same date text alike on every machine.
+            if (!DateTime.TryParse(xmlConfig.Date, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
             {
                 throw new DeviceTreeException("Config date is not a valid representation of a date and time");
             }
@@ -73,8 +72,12 @@ namespace S16Tool
                                                    xmlConfig.Version,
                                                    xmlConfig.CustomerId);
 
-            // An absent parameters element leaves Functions null, and this loop then throws
-            // NullReferenceException.
+            // An absent parameters element leaves Functions null.
+            if (prot.Functions == null)
+            {
+                throw new DeviceTreeException("parameters element is missing");
+            }
+
             foreach (XmlParameterFunction xmlFunction in prot.Functions)
             {
                 configTree.AddFunction(BuildFunctionBlock(xmlFunction));

@@ -74,6 +74,7 @@ namespace S16Tool
         /// </summary>
         public void Remove()
         {
+            parent.MouseClick -= Parent_MouseClick;
             parent.Controls.Remove(theRow);
             theRow.Dispose();
         }

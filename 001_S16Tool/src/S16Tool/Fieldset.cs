@@ -217,7 +217,7 @@ namespace S16Tool
                 return;
             }
             //This var is used to know the space the fieldset will take
-            int fieldsetHeight = (PrintParameters.LINE_HEIGHT * (linesToShow.Count));
+            int fieldsetHeight = (PrintParameters.LINE_HEIGHT * (linesToShow.Count + 1));
             // If the block does not fit, the area is left untouched and another page is requested,
             // so the same fieldset can be printed at the top of the next page.
             if (fieldsetHeight > (printableArea.Size.Height))

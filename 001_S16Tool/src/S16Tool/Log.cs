@@ -397,8 +397,10 @@ namespace S16Tool
       {
         MainForm.Error(ex.Message);
       }
-
-      Monitor.Exit(itsLock);
+      finally
+      {
+        Monitor.Exit(itsLock);
+      }
     }
 
     static void WriteMessagesToFile(string path, string[] messages)

@@ -8,7 +8,8 @@ namespace S16Tool
         public static Size GetStringSizeInPixels(string str, Font f)
         {
             // A 1×1 bitmap only supplies a Graphics to measure with.
-            using (Graphics g = Graphics.FromImage(new Bitmap(1, 1)))
+            using (Bitmap bitmap = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(bitmap))
             {
                 SizeF size = g.MeasureString(str, f);
                 return size.ToSize();

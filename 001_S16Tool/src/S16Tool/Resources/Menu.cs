@@ -107,11 +107,15 @@ namespace S16Tool.Resources
             // set color of last selected menu to default gray
             if (lastSelectedMenu != null)
             {
-                lastSelectedMenu.Image = new Bitmap(Resources.menu_bg2);
+                Image lastImage = lastSelectedMenu.Image;
+                lastSelectedMenu.Image = Resources.menu_bg2;
+                lastImage.Dispose();
             }
 
             // set color of currently selected menu to actual green
-            expectedMenu.Image = new Bitmap(Resources.menuon);
+            Image expectedImage = expectedMenu.Image;
+            expectedMenu.Image = Resources.menuon;
+            expectedImage.Dispose();
 
             if (!offline)
             {

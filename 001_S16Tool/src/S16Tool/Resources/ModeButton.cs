@@ -59,15 +59,15 @@ namespace S16Tool.Resources
     protected override void OnPaint(PaintEventArgs e)
     {
       base.OnPaint(e);
-      Rectangle clipRectangle = e.ClipRectangle;
-      // The frame is drawn only while hovered, and only on paints whose clip starts at the left
-      // edge. Partial repaints elsewhere leave it alone.
-      if (clipRectangle.X != 0 || !cursorIsOnControl)
+      Rectangle clipRectangle = ClientRectangle;
+      // The frame is drawn only while hovered, always around the whole tile; a partial repaint
+      // draws only the part of it inside its clip.
+      if (!cursorIsOnControl)
       {
         return;
       }
       // DrawRectangle covers Width+1 by Height+1 pixels, so shrinking by one keeps the outer frame
-      // inside the clip.
+      // inside the tile.
       clipRectangle.Width--;
       clipRectangle.Height--;
       using (var pen = new Pen(borderColor, 1f))

@@ -190,8 +190,12 @@ namespace S16Tool.Resources
         attr.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
         graphics.DrawImage(LogoImage, new Rectangle(0, 0, newImage.Width, newImage.Height), 0, 0, LogoImage.Width,
           LogoImage.Height, GraphicsUnit.Pixel, attr);
+        attr.Dispose();
       }
+      LogoImage.Dispose();
+      Image oldImage = infoPicture.Image;
       infoPicture.Image = newImage;
+      oldImage.Dispose();
       infoPicture.Invalidate();
     }
 
