@@ -55,9 +55,8 @@ namespace S16Tool {
             }
             itsConfigName = descriptor.ConfigName;
 
-            // The date string is parsed with the current culture, so the same text can parse
-            // differently on machines with different regional settings.
-            if (!DateTime.TryParse(descriptor.ConfigDate, out itsConfigDate)) {
+            // The invariant culture reads the same date text alike on every machine.
+            if (!DateTime.TryParse(descriptor.ConfigDate, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out itsConfigDate)) {
                 throw new DescriptorException("Config date cannot be recognized as a valid date and time");
             } else {
                 itsConfigVersion = descriptor.ConfigVersion;    

@@ -149,7 +149,7 @@ namespace S16Tool
 
             int maxheight = CalculateHeaderHeight(e);
 
-            if(PrintParameters.LINE_HEIGHT * lines.Count + PrintParameters.LINE_HEIGHT/2 + maxheight > PrintableArea.Size.Height )
+            if(PrintParameters.LINE_HEIGHT * (lines.Count + 1) + PrintParameters.LINE_HEIGHT/2 + maxheight > PrintableArea.Size.Height )
             {
                 e.HasMorePages = true;
                 return;
