@@ -51,8 +51,9 @@ namespace S16Tool
         }
 
         /// <summary>
-        /// Filled by the UDP receive callback, which runs on a thread pool thread while
-        /// PerformUdpDiscover sleeps. It is cleared at the start of every discovery.
+        /// Filled by the UDP receive callbacks, which run on thread pool threads, several at once,
+        /// while PerformUdpDiscover sleeps and, for a late answer, after it; so it is used only
+        /// under its own lock. It is cleared at the start of every discovery.
         /// </summary>
         private readonly List<EuroGateway> discoveredEuroGateways = new List<EuroGateway>();
         /// <summary>
@@ -161,7 +162,9 @@ namespace S16Tool
         private List<Device> GetConnectedDevicesFromEuroGateways()
         {
             var deviceList = new List<Device>();
-            foreach (var egw in discoveredEuroGateways)
+            List<EuroGateway> gateways;
+            lock (discoveredEuroGateways) gateways = new List<EuroGateway>(discoveredEuroGateways);
+            foreach (var egw in gateways)
             {
                 // A failing gateway is logged and skipped, so one unreachable gateway does not
                 // stop the devices of the others from being listed.
@@ -170,6 +173,8 @@ namespace S16Tool
                     Log.General(Strings.T("Connecting to {0}...", egw.IpAddress));
                     var foundDevices = QueryEgwForDevices(egw);
                     deviceList.AddRange(foundDevices);
+                    // No device holds the port of a gateway without valid devices, so it is closed here.
+                    if (foundDevices.Count == 0) currentPort.Close();
                     Log.General(Strings.T("...{0} device(s) found", foundDevices.Count));
                 }
                 catch (EuroGatewayException ex)
@@ -412,7 +417,7 @@ namespace S16Tool
                 Log.LinkIn(received);
                 string message = Encoding.UTF8.GetString(received);
                 // it should not get the discover message, because it was sent here
-                if (message != DISCOVER_MESSAGE) discoveredEuroGateways.Add(GetGatewayFromResponse(message));
+                if (message != DISCOVER_MESSAGE) lock (discoveredEuroGateways) discoveredEuroGateways.Add(GetGatewayFromResponse(message));
             }
             catch (ObjectDisposedException) { }
             catch (SocketException) { }
