@@ -174,7 +174,14 @@ namespace S16Tool
 		
 		private void itsSerialPort_DataReceived(object sender, EventArgs e)
 		{
-			dataReceived.Set();
+			// The notification runs on a pool thread and may come after Close disposed the event.
+			try
+			{
+				dataReceived.Set();
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
 		
 		private static int CalculateTimeout(int baudrate)
