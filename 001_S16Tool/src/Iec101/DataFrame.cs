@@ -24,7 +24,7 @@ namespace Iec101
 				return;
 
 			byte controlField = binaryMessage[HeaderLength - 2];
-			if ((controlField & 0x40) == 1)
+			if ((controlField & 0x40) == 0x40)
 				return;
 
 			if (!CheckLength())

@@ -34,7 +34,7 @@ namespace Iec101
 
 			byte headerField = binaryMessage[1];
 
-			if ((headerField & 0x40) == 0x01)
+			if ((headerField & 0x40) == 0x40)
 			{
 				return;
 			}
