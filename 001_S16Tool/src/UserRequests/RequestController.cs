@@ -15,7 +15,9 @@ namespace UserRequests
         readonly PeriodicRequestController itsPeriodicRequestController;
 
         Thread itsWorkerThread;
-        ManualResetEvent jobArrivedSignal;
+        // One event for all workers, never disposed: a scheduler or Suspend may still set it
+        // after a worker has ended.
+        readonly ManualResetEvent jobArrivedSignal = new ManualResetEvent(false);
 
         volatile bool requestToStop = true;
         volatile SchedulerStatus itsStatus;
@@ -78,6 +80,9 @@ namespace UserRequests
 
         void Start()
         {
+            // Cleared before the worker runs, so a Suspend that comes before it stops it.
+            jobArrivedSignal.Reset();
+            requestToStop = false;
             itsWorkerThread = new Thread(SchedulerLoop);
             itsWorkerThread.IsBackground = true;
             itsWorkerThread.Start();
@@ -85,34 +90,30 @@ namespace UserRequests
 
         void SchedulerLoop()
         {
-            requestToStop = false;
-            using (jobArrivedSignal = new ManualResetEvent(false))
+            while (!requestToStop)
             {
-                while (!requestToStop)
+                if ((itsRequestQueue.Count == 0) && (itsBackgroundRequestQueue.Count == 0))
                 {
-                    if ((itsRequestQueue.Count == 0) && (itsBackgroundRequestQueue.Count == 0))
+                    jobArrivedSignal.WaitOne();
+                }
+                else
+                {
+                    UserRequest request;
+                    if (itsRequestQueue.Count > 0)
                     {
-                        jobArrivedSignal.WaitOne();
+                        request = itsRequestQueue.Dequeue();
                     }
                     else
                     {
-                        UserRequest request;
-                        if (itsRequestQueue.Count > 0)
-                        {
-                            request = itsRequestQueue.Dequeue();
-                        }
-                        else
-                        {
-                            request = itsBackgroundRequestQueue.Dequeue();
-                        }
-
-                        jobArrivedSignal.Reset();
-                        OnExecutionStarted(request);
-                        request.Execute();
-                        OnExecutionFinished(request);
+                        request = itsBackgroundRequestQueue.Dequeue();
                     }
+
+                    jobArrivedSignal.Reset();
+                    OnExecutionStarted(request);
+                    request.Execute();
+                    OnExecutionFinished(request);
                 }
-            } // jobArrivedSignal
+            }
 
             itsRequestQueue.Clear();
             itsBackgroundRequestQueue.Clear();
