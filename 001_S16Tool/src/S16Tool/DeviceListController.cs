@@ -49,6 +49,7 @@ namespace S16Tool
             var key = Registry.CurrentUser;
             key = key.CreateSubKey(@"Software\Seltelor\S16Tool");
             lastDeviceFromRegistry = (string)key.GetValue("Device");
+            key.Close();
         }
 
         /// <summary>

@@ -79,19 +79,20 @@ namespace S16Tool
 		/// </summary>
 		public void Open()
 		{
-			// A disconnected TcpClient is replaced instead of reused for a new connection.
+			// A disconnected TcpClient is closed and replaced instead of reused for a new connection.
 			if (!itsClient.Connected)
 			{
 				// Если соединения не установлено - инициализируем новый объект, чтобы он мог установить соединение
 				// (старый мог сохранить в себе какие-то остатки от прошлого соединения,мешающие новому)
+				itsClient.Close();
 				itsClient = new TcpClient();
 			}
 
             // Подключаемся к шлюзу с таймаутом CONNECT_TIMEOUT
             IAsyncResult itsResult = itsClient.BeginConnect(remoteEndPoint.Address, remoteEndPoint.Port, null, null);
             // BeginConnect plus a wait handle bounds the connect time to CONNECT_TIMEOUT ms; on
-            // timeout the pending attempt is left as is and a SocketException with WSAETIMEDOUT is
-            // thrown.
+            // timeout the pending attempt is left to the next Open or Close, which close it, and a
+            // SocketException with WSAETIMEDOUT is thrown.
             if (!itsResult.AsyncWaitHandle.WaitOne(CONNECT_TIMEOUT))
             {
                 throw new SocketException(WSAETIMEDOUT);
