@@ -90,28 +90,30 @@ namespace UserRequests
 
         void SchedulerLoop()
         {
-            while (!requestToStop)
             {
-                if ((itsRequestQueue.Count == 0) && (itsBackgroundRequestQueue.Count == 0))
+                while (!requestToStop)
                 {
-                    jobArrivedSignal.WaitOne();
-                }
-                else
-                {
-                    UserRequest request;
-                    if (itsRequestQueue.Count > 0)
+                    if ((itsRequestQueue.Count == 0) && (itsBackgroundRequestQueue.Count == 0))
                     {
-                        request = itsRequestQueue.Dequeue();
+                        jobArrivedSignal.WaitOne();
                     }
                     else
                     {
-                        request = itsBackgroundRequestQueue.Dequeue();
-                    }
+                        UserRequest request;
+                        if (itsRequestQueue.Count > 0)
+                        {
+                            request = itsRequestQueue.Dequeue();
+                        }
+                        else
+                        {
+                            request = itsBackgroundRequestQueue.Dequeue();
+                        }
 
-                    jobArrivedSignal.Reset();
-                    OnExecutionStarted(request);
-                    request.Execute();
-                    OnExecutionFinished(request);
+                        jobArrivedSignal.Reset();
+                        OnExecutionStarted(request);
+                        request.Execute();
+                        OnExecutionFinished(request);
+                    }
                 }
             }
 
