@@ -64,6 +64,25 @@ namespace S16Tool.Tests
         }
 
         [Fact]
+        public void MemoryViewLeavesAMapSymbolsRangeWhenAnotherMemoryIsChosen()
+        {
+            MainForm form = OpenDeveloper(1);
+            Gui.Run(() => Press(form, form.itsAdvancedPage, 2));
+            ExpectDump(form, "0x00000000 : ");
+            var field = Gui.Run(() => (DirectMemoryAccessField)form.itsAdvancedPage.FindFunctionByName("fs_flashRead"));
+            // As a loaded map file and a chosen symbol do.
+            Gui.Run(() =>
+            {
+                typeof(DirectMemoryAccessField).GetMethod("ActivateMapUI", PRIVATE).Invoke(field, null);
+                field.ReadMapParameter(0x1230, 16);
+            });
+            ExpectDump(form, "0x00001230 : ");
+            Gui.Run(() => Gui.All<ComboBox>(field.BoxUI).First().SelectedIndex = 1);
+            ExpectDump(form, "0x00000000 : FF FF");
+            Assert.Equal(256, Gui.Run(() => field.Length));
+        }
+
+        [Fact]
         public void PerformanceDataShowsResetsAndExportsToTheChosenFile()
         {
             MainForm form = OpenDeveloper(1);
@@ -139,6 +158,27 @@ namespace S16Tool.Tests
         }
 
         [Fact]
+        public void TerminalTakesADamagedOrDeletedPromptAsNoInput()
+        {
+            MainForm form = OpenDeveloper(1, false);
+            Gui.Run(() => Press(form, form.itsAdvancedPage, 5));
+            Terminal terminal = Gui.Run(() => Application.OpenForms.OfType<Terminal>().Single());
+            TextBox text = Gui.Run(() => Gui.Find<TextBox>(terminal));
+            Gui.Run(() => text.Text = text.Text.TrimEnd(' '));
+            Command(terminal, text, "");
+            Assert.EndsWith("$" + Environment.NewLine + "$ ", Gui.Run(() => text.Text));
+            Gui.Run(() => text.Clear());
+            Command(terminal, text, "");
+            Assert.EndsWith("$ ", Gui.Run(() => text.Text));
+            Gui.Run(() =>
+            {
+                text.Clear();
+                typeof(Terminal).GetMethod("itsTextBox_KeyDown", PRIVATE).Invoke(terminal, new object[] { text, new KeyEventArgs(Keys.Up) });
+                Assert.Equal("$ ", text.Text);
+            });
+        }
+
+        [Fact]
         public void CorrectionsPageShowsTheChannelTables()
         {
             MainForm form = OpenDeveloper(1);
@@ -171,6 +211,25 @@ namespace S16Tool.Tests
             });
             Gui.WaitFor(() => LogText(form, "ui_Log").Contains(">> ") && LogText(form, "ui_Log").Contains("<< ")
                 && LogText(form, "ui_Log").Contains("--- 08 00"));
+        }
+
+        [Fact]
+        public void LogSearchForNothingFindsNothingAndAnExportToAClosedFolderIsReported()
+        {
+            MainForm form = OpenDeveloper(1, false);
+            Gui.Run(() =>
+            {
+                var log = (TextBox)typeof(LogBox).GetField("ui_S16Log", PRIVATE).GetValue(form.itsLogBox);
+                form.itsLogBox.AddS16Message(new LogEntry("Device started"));
+                log.Select(log.Text.Length, 0);
+                Gui.ClickButton(form.itsLogBox, "Search");
+                Assert.Equal("(no matches)", ((Label)typeof(LogBox).GetField("ui_NumOfFound", PRIVATE).GetValue(form.itsLogBox)).Text);
+                // Even root may not create files in /sys.
+                form.itsLogBox.CurrentDirectory = "/sys";
+                Gui.ClickButton(form.itsLogBox, "Export");
+            });
+            Assert.Contains(Gui.Dialogs, x => x.Contains("/sys/~s16log_"));
+            Assert.DoesNotContain("Log file created", LogText(form, "ui_Log"));
         }
 
         [Fact]
@@ -326,6 +385,23 @@ namespace S16Tool.Tests
                 address = (address + data.Length + 255) / 256 * 256;
             }
             Assert.All(table.records.Skip(FileManager.FileParameters.FileList.Length), Assert.Null);
+        }
+
+        [Fact]
+        public void FileTableAddsAfterTheFilesOfAnUploadedTableAndFindsNoMissingName()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[300]);
+            var added = new FileManager.FileTable("");
+            Assert.Equal("OK", added.AddFile(file, S16Tool.Memory.FileSystemMemory));
+            Assert.Null(added.GetFile("device.xml"));
+            byte[] uploaded = Enumerable.Repeat((byte)0xFF, 1024).ToArray();
+            added.records[0].recordBytes.CopyTo(uploaded, 0);
+            var parsed = new FileManager.FileTable("");
+            Assert.True(parsed.ParseFileTable(uploaded));
+            Assert.Equal("OK", parsed.AddFile(file, S16Tool.Memory.FileSystemMemory));
+            Assert.Equal(0x1B0400, parsed.records[0].startAddress);
+            Assert.Equal((0x1B0400 + 300 + 255) / 256 * 256, parsed.records[1].startAddress);
         }
 
         #region helpers

@@ -152,6 +152,11 @@ namespace FileManager
 					index++;
 				}
 				records[i] = new FileRecord(tempFileName, uploadedFilePath, recordId, startAddress, fileLength, fileChecksum, Memory.CreateById(memoryId));
+				// Files added later go after the last valid record, and its files take space.
+				if (recordId == VALID_RECORD_ID)
+				{
+					currentEntry = i + 1;
+				}
 			}
 			// The free-space table is rebuilt after parsing.
 			UpdateEmptySpaceTable();
@@ -205,9 +210,9 @@ namespace FileManager
 
 		public FileRecord GetFile(string name)
 		{
-			// Only records carrying the valid id are matched, so empty slots are never found by
-			// name.
-			FileRecord fileRecord = Array.Find(records, x => x.recordId == VALID_RECORD_ID && x.name == name);
+			// Only records carrying the valid id are matched, so empty slots, unused (null) or
+			// not, are never found by name.
+			FileRecord fileRecord = Array.Find(records, x => x != null && x.recordId == VALID_RECORD_ID && x.name == name);
 			if (fileRecord == null)
 			{
 				Log.General(Strings.T("File table does not contain the required file: {0}", name));
@@ -407,7 +412,9 @@ namespace FileManager
 			index += 6;
 
 			int j = 0;
-			// An empty name throws here because name[0] is read before the length check.
+			// An empty name throws here because name[0] is read before the length check. The name
+			// field holds FILENAME_LENGTH bytes; a name that fills it has no closing zero, as
+			// ParseFileTable reads at most that many.
 			do
 			{
 				if (name[j] == 0x00)
@@ -416,9 +423,12 @@ namespace FileManager
 				}
 				recordBytes[index++] = (byte)name[j++];
 			}
-			while (j < name.Length);
+			while (j < name.Length && j < FILENAME_LENGTH);
 
-			recordBytes[index] = 0x00;
+			if (j < FILENAME_LENGTH)
+			{
+				recordBytes[index] = 0x00;
+			}
 		}
 
 		public byte[] recordBytes;

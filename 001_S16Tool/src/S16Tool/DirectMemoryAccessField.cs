@@ -467,8 +467,9 @@ namespace S16Tool
 			this.selectedMemory = this.availableMemories[this.selectionUI.SelectedIndex];
 
 			// In map mode the address and length come from the map entry, so they are not reset
-			// here.
-			if (!this.mapMode)
+			// here while CPU memory is chosen. Any other memory leaves map mode below, so its
+			// window starts at 0 as well.
+			if (!this.mapMode || this.selectionUI.SelectedIndex != (int)eFlashType.CPU_MEMORY)
 			{
 				this.length = this.MaxReadLength;
 				this.lengthUI.Text = this.length.ToString();

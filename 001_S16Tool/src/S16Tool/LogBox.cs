@@ -276,7 +276,7 @@ namespace S16Tool
 					sw.Write(this.ui_S16Log.Text);
 				}
 			} 
-			catch (IOException ex)
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
 			{
                 MainForm.Error(ex.Message);
 				return;
@@ -401,8 +401,8 @@ namespace S16Tool
             int index = 0;
             int i = 0;
 
-            // some word must be found no more than 1000 times 
-            for (; i != 1000; i++)
+            // some word must be found no more than 1000 times; an empty text is found nowhere
+            for (; string_to_find.Length > 0 && i != 1000; i++)
 			{
 				// search next word 
 				index = text.IndexOf(string_to_find, index);

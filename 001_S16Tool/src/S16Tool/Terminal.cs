@@ -66,9 +66,10 @@ namespace S16Tool
                 return;
             }
             // Everything from the last prompt onward, including a half-typed command, is replaced
-            // by the message and a fresh prompt. The text must contain "$ ", or Remove throws.
+            // by the message and a fresh prompt. Without any "$ ", left when the user deleted the
+            // prompt, the whole text is replaced.
             int index = this.itsTextBox.Text.LastIndexOf("$ ");
-            this.itsTextBox.Text = this.itsTextBox.Text.Remove(index);
+            this.itsTextBox.Text = this.itsTextBox.Text.Substring(0, Math.Max(index, 0));
             this.itsTextBox.AppendText(message);
             this.NewLine();
         }
@@ -143,10 +144,15 @@ namespace S16Tool
                     break;
                 case Keys.Return:
                     {
-                        string lastLine = this.itsTextBox.Lines[this.itsTextBox.Lines.Length - 1];
-                        // Substring(2) drops the "$ " prompt.
-                        this.ExecuteCommand(lastLine.Substring(2));
-                        this.NewLine();
+                        string lastLine = this.itsTextBox.Lines.Length > 0 ? this.itsTextBox.Lines[this.itsTextBox.Lines.Length - 1] : string.Empty;
+                        // Substring(2) drops the "$ " prompt; a last line shorter than the prompt,
+                        // left when the user deleted part of it, is empty input.
+                        this.ExecuteCommand(lastLine.Substring(Math.Min(2, lastLine.Length)));
+                        // The exit command has closed and disposed the form.
+                        if (!this.IsDisposed)
+                        {
+                            this.NewLine();
+                        }
                         break;
                     }
                 case Keys.Right:
@@ -200,8 +206,9 @@ namespace S16Tool
         private void OverrideCommand(string newCommand) 
         {
             int index = this.itsTextBox.Text.LastIndexOf("$ ");
-            // Replaces everything from the last prompt with the chosen history entry.
-            this.itsTextBox.Text = this.itsTextBox.Text.Remove(index);
+            // Replaces everything from the last prompt, or the whole text when the user deleted
+            // every prompt, with the chosen history entry.
+            this.itsTextBox.Text = this.itsTextBox.Text.Substring(0, Math.Max(index, 0));
             this.itsTextBox.AppendText("$ " + newCommand);
         }
 
