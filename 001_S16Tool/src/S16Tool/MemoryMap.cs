@@ -67,9 +67,10 @@ namespace S16Tool
                     return reader.ReadToEnd();
                 }
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
-                // An unreadable file yields no lines, and so no sections.
+                // An unreadable file is reported and yields no lines, and so no sections.
+                MainForm.Error(e.Message);
                 return "";
             }
         }

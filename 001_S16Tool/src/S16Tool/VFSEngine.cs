@@ -140,7 +140,7 @@ namespace S16Tool
             var text = new string[args.Length - 1];
             Array.Copy(args, 0, text, 0, text.Length);
             var convertedText = string.Join(" ", text);
-            if (!convertedText.StartsWith("\"") || !convertedText.EndsWith("\""))
+            if (convertedText.Length < 2 || !convertedText.StartsWith("\"") || !convertedText.EndsWith("\""))
             {
                 throw new VfsException("Missing text in quotations");
             }

@@ -46,7 +46,8 @@ namespace UserRequests
             }
             catch (IOException except)
             {
-                Log.General(except.Message);
+                // CheckErrors logs it and fails the request, so no output path is reported.
+                itsError = except.Message;
                 return;
             }
             Log.General(S16Tool.Strings.T("File updated: ") +  itsLocalPath);

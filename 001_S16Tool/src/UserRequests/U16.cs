@@ -1057,7 +1057,7 @@ namespace UserRequests
 
             if (afterErasing)
             {
-                S16Tool.Log.General(String.Format("...OK...", (attempts * TIME_DIVIDER)));
+                S16Tool.Log.General(String.Format("...OK ({0}ms)...", (attempts * TIME_DIVIDER)));
             }
             return true;
         }

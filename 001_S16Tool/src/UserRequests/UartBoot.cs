@@ -227,8 +227,8 @@ namespace UserRequests
 		}
 		
 		/// <summary>
-		/// Logs the message, closes the port ignoring close errors, and still posts
-		/// OperationFinished. AsyncExecuteMethod posts it again afterwards.
+		/// Logs the message and closes the port ignoring close errors. OperationFinished is
+		/// posted once, by AsyncExecuteMethod afterwards.
 		/// </summary>
 		void ErrorAndClose (string message)
 		{
@@ -246,8 +246,6 @@ namespace UserRequests
 			{
 				Log.General(e.Message);
 			}
-			
-			OnRaiseOperationFinished();
 		}
 		
 		private const int MAX_UART_PACK = 1024;
