@@ -223,9 +223,9 @@ namespace UserRequests
             {
                 lock (itsRequestList)
                 {
-                    var existingRequest = itsRequestList.Exists(x => x.Name == request.Name);
+                    var requestExists = itsRequestList.Exists(x => x.Name == request.Name);
                     
-                    if (!existingRequest)
+                    if (!requestExists)
                     {
                         itsRequestList.Add(request);
                     }

@@ -185,17 +185,17 @@ namespace UserRequests
 				{
 					// The payload is sent in chunks of at most 1024 bytes. For example, 2500 bytes
 					// go out as 1024, 1024 and 452.
-					for(int j1 = 0; j1 < payLoadLength; )
+					for(int offset = 0; offset < payLoadLength; )
 					{
-						int pl = MAX_UART_PACK;
-						if(pl + j1 > payLoadLength)
+						int chunkLength = MAX_UART_PACK;
+						if(chunkLength + offset > payLoadLength)
 						{
-							pl = Convert.ToInt32(payLoadLength) - j1;
+							chunkLength = Convert.ToInt32(payLoadLength) - offset;
 						}
-						byte[] d = buffer.GetRange(i, pl).ToArray();
-						j1 = j1 + pl;
-						i = i + pl;
-						SendData(d);
+						byte[] chunk = buffer.GetRange(i, chunkLength).ToArray();
+						offset = offset + chunkLength;
+						i = i + chunkLength;
+						SendData(chunk);
 						// Progress is a percentage of the whole file, so it rises across all
 						// blocks rather than restarting for each one.
 						OnRaiseStepEvent(100f * i / buffer.Count);

@@ -135,9 +135,9 @@ namespace UserRequests
             return true;
         }
 
-        private void Download_ProgressStepEvent(float obj)
+        private void Download_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -784,9 +784,9 @@ namespace UserRequests
             return true;
         }
 
-        private void DownloadConfig_ProgressStepEvent(float obj)
+        private void DownloadConfig_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -824,9 +824,9 @@ namespace UserRequests
             return true;
         }
 
-        private void DownloadFirmware_ProgressStepEvent(float obj)
+        private void DownloadFirmware_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -981,7 +981,7 @@ namespace UserRequests
 
     public sealed class PerformanceGet : SimpleResponseRequest
     {
-        private const Byte PERFORMANCE_SET_SUBCODE = 1;
+        private const Byte PERFORMANCE_GET_SUBCODE = 1;
 
         public PerformanceGet() : base(SubFunction.PERFORMANCE_GET_SET) { }
 
@@ -1004,7 +1004,7 @@ namespace UserRequests
         /// </summary>
         protected override List<byte> BuildPayload()
         {
-            return new List<Byte> { PERFORMANCE_SET_SUBCODE };
+            return new List<Byte> { PERFORMANCE_GET_SUBCODE };
         }
     }
 
@@ -1018,9 +1018,9 @@ namespace UserRequests
         private readonly S16Tool.Memory targetMemory;
         private readonly Boolean afterErasing;
 
-        public CheckMemoryStatus(S16Tool.Memory flash, bool afterErasing)
+        public CheckMemoryStatus(S16Tool.Memory targetMemory, bool afterErasing)
         {
-            this.targetMemory = flash;
+            this.targetMemory = targetMemory;
             this.afterErasing = afterErasing;
         }
 
