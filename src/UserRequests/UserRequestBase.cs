@@ -367,7 +367,7 @@ namespace UserRequests
                     // Handle the last (maybe incomplete) segment
                     segmentLength = fileBuffer.Count - (i * 2048);
                 }
-                Int32 targetAddress = (Int32)(i * 2048 + fileStartAddress);
+                Int32 targetAddress = i * 2048 + fileStartAddress;
 
                 // Make sure that the target is ready to rumble
                 CheckMemoryStatus status = new CheckMemoryStatus(targetMemory, false);
