@@ -22,7 +22,7 @@ namespace UserRequests
                 return false;
             }
 
-            ClearMemory request = new ClearMemory(0x1B0000, 0x40000L, fileTable.records[0].targetMemory);
+            ClearMemory request = new ClearMemory(S16MemoryMap.FILESYSTEM_STARTADDRESS, S16MemoryMap.FILESYSTEM_SPACE, fileTable.records[0].targetMemory);
             if (!request.ExecuteWithResult())
             {
                 return false;
@@ -58,9 +58,9 @@ namespace UserRequests
         {
             List<byte> buffer = new List<byte>();
 
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < FileManager.FileTable.MAX_ENTRY_NUMBER; i++)
             {
-                for (int j = 0; j < 64; j++)
+                for (int j = 0; j < FileManager.FileRecord.RECORDLENGTH; j++)
                 {
                     if (fileTable.records[i] != null)
                     {
@@ -94,7 +94,7 @@ namespace UserRequests
         {
             Log.General(Strings.T("Downloading file table..."));
             List<byte> fileTableBuffer = SerializeFileTable(fileTable);
-            MemoryWrite request = new MemoryWrite(0x1B0000, fileTable.records[0].targetMemory, fileTableBuffer);
+            MemoryWrite request = new MemoryWrite(S16MemoryMap.FILESYSTEM_STARTADDRESS, fileTable.records[0].targetMemory, fileTableBuffer);
             if (!request.ExecuteWithResult())
             {
                 return false;

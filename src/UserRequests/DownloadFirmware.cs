@@ -19,7 +19,7 @@ namespace UserRequests
             }
 
             FileInfo fileInfo = new FileInfo(itsFileRecord.path + itsFileRecord.name);
-            ClearMemory eraser = new ClearMemory(0, fileInfo.Length, itsFileRecord.targetMemory);
+            ClearMemory eraser = new ClearMemory(S16Tool.S16MemoryMap.FIRMWARE_START_ADDRESS, fileInfo.Length, itsFileRecord.targetMemory);
             if (!eraser.ExecuteWithResult())
             {
                 return false;
