@@ -520,7 +520,7 @@ namespace UserRequests
 
         List<Byte> BuildHeader()
         {
-            return new List<Byte>() { 238, (Byte)itsSubfunctionCode };
+            return new List<Byte>() { (Byte)PrivateASDU.CONTROL, (Byte)itsSubfunctionCode };
         }
 
         void DoSingleRequest()
@@ -571,7 +571,7 @@ namespace UserRequests
 
             // A nonzero status byte means the payload carries error text, not data, so
             // ProcessIncomingData is skipped.
-            if (linkData[2] != 0)
+            if (linkData[2] != (Byte)ErrorCode.OPERATION_OK)
             {
                 ProcessErrorMessage(linkData[2], responseData);
                 return;
@@ -613,7 +613,7 @@ namespace UserRequests
                 return false;
             }
 
-            if (linkData[0] != 239)
+            if (linkData[0] != (Byte)PrivateASDU.MONITOR)
             {
                 itsError = S16Tool.Strings.T("Wrong private ASDU direction: ") + linkData[0];
                 return false;
