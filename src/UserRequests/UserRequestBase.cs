@@ -845,7 +845,7 @@ namespace UserRequests
 
         protected override bool PerformRequest()
         {
-            ReadAnyMemory readMemory = new ReadAnyMemory(1769472, 1024, S16Tool.Memory.FileSystemMemory);
+            ReadAnyMemory readMemory = new ReadAnyMemory(S16Tool.S16MemoryMap.FILESYSTEM_STARTADDRESS, 1024, S16Tool.Memory.FileSystemMemory);
             if (!readMemory.ExecuteWithResult())
             {
                 return false;
