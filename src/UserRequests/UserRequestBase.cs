@@ -135,9 +135,9 @@ namespace UserRequests
             return true;
         }
 
-        private void Download_ProgressStepEvent(float obj)
+        private void Download_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -367,7 +367,7 @@ namespace UserRequests
                     // Handle the last (maybe incomplete) segment
                     segmentLength = fileBuffer.Count - (i * 2048);
                 }
-                Int32 targetAddress = (Int32)(i * 2048 + fileStartAddress);
+                Int32 targetAddress = i * 2048 + fileStartAddress;
 
                 // Make sure that the target is ready to rumble
                 CheckMemoryStatus status = new CheckMemoryStatus(targetMemory, false);
@@ -520,7 +520,7 @@ namespace UserRequests
 
         List<Byte> BuildHeader()
         {
-            return new List<Byte>() { 238, (Byte)itsSubfunctionCode };
+            return new List<Byte>() { (Byte)PrivateASDU.CONTROL, (Byte)itsSubfunctionCode };
         }
 
         void DoSingleRequest()
@@ -571,7 +571,7 @@ namespace UserRequests
 
             // A nonzero status byte means the payload carries error text, not data, so
             // ProcessIncomingData is skipped.
-            if (linkData[2] != 0)
+            if (linkData[2] != (Byte)ErrorCode.OPERATION_OK)
             {
                 ProcessErrorMessage(linkData[2], responseData);
                 return;
@@ -613,7 +613,7 @@ namespace UserRequests
                 return false;
             }
 
-            if (linkData[0] != 239)
+            if (linkData[0] != (Byte)PrivateASDU.MONITOR)
             {
                 itsError = S16Tool.Strings.T("Wrong private ASDU direction: ") + linkData[0];
                 return false;
@@ -784,9 +784,9 @@ namespace UserRequests
             return true;
         }
 
-        private void DownloadConfig_ProgressStepEvent(float obj)
+        private void DownloadConfig_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -824,9 +824,9 @@ namespace UserRequests
             return true;
         }
 
-        private void DownloadFirmware_ProgressStepEvent(float obj)
+        private void DownloadFirmware_ProgressStepEvent(float progress)
         {
-            RaiseProgressStepEvent(obj);
+            RaiseProgressStepEvent(progress);
         }
     }
 
@@ -845,7 +845,7 @@ namespace UserRequests
 
         protected override bool PerformRequest()
         {
-            ReadAnyMemory readMemory = new ReadAnyMemory(1769472, 1024, S16Tool.Memory.FileSystemMemory);
+            ReadAnyMemory readMemory = new ReadAnyMemory(S16Tool.S16MemoryMap.FILESYSTEM_STARTADDRESS, 1024, S16Tool.Memory.FileSystemMemory);
             if (!readMemory.ExecuteWithResult())
             {
                 return false;
@@ -981,7 +981,7 @@ namespace UserRequests
 
     public sealed class PerformanceGet : SimpleResponseRequest
     {
-        private const Byte PERFORMANCE_SET_SUBCODE = 1;
+        private const Byte PERFORMANCE_GET_SUBCODE = 1;
 
         public PerformanceGet() : base(SubFunction.PERFORMANCE_GET_SET) { }
 
@@ -1004,7 +1004,7 @@ namespace UserRequests
         /// </summary>
         protected override List<byte> BuildPayload()
         {
-            return new List<Byte> { PERFORMANCE_SET_SUBCODE };
+            return new List<Byte> { PERFORMANCE_GET_SUBCODE };
         }
     }
 
@@ -1018,9 +1018,9 @@ namespace UserRequests
         private readonly S16Tool.Memory targetMemory;
         private readonly Boolean afterErasing;
 
-        public CheckMemoryStatus(S16Tool.Memory flash, bool afterErasing)
+        public CheckMemoryStatus(S16Tool.Memory targetMemory, bool afterErasing)
         {
-            this.targetMemory = flash;
+            this.targetMemory = targetMemory;
             this.afterErasing = afterErasing;
         }
 
