@@ -17,16 +17,16 @@ namespace CP210xManufacturing
             switch (returnCode)
             {
                 case 0x0: return "No CP210x device found (.dll)";
-                case 0x1: return "CP210x_INVALID_HANDLE";
-                case 0x2: return "CP210x_INVALID_PARAMETER";
-                case 0x3: return "CP210x_DEVICE_IO_FAILED";
-                case 0x4: return "CP210x_FUNCTION_NOT_SUPPORTED";
-                case 0x5: return "CP210x_GLOBAL_DATA_ERROR";
-                case 0x6: return "CP210x_FILE_ERROR";
-                case 0x8: return "CP210x_COMMAND_FAILED";
-                case 0x9: return "CP210x_INVALID_ACCESS_TYPE";
-                case 0xFF: return "CP210x_DEVICE_NOT_FOUND";
-                case 0xEE: return "DEVICE ID MISMATCH";
+                case CP210x.INVALID_HANDLE: return "CP210x_INVALID_HANDLE";
+                case CP210x.INVALID_PARAMETER: return "CP210x_INVALID_PARAMETER";
+                case CP210x.DEVICE_IO_FAILED: return "CP210x_DEVICE_IO_FAILED";
+                case CP210x.FUNCTION_NOT_SUPPORTED: return "CP210x_FUNCTION_NOT_SUPPORTED";
+                case CP210x.GLOBAL_DATA_ERROR: return "CP210x_GLOBAL_DATA_ERROR";
+                case CP210x.FILE_ERROR: return "CP210x_FILE_ERROR";
+                case CP210x.COMMAND_FAILED: return "CP210x_COMMAND_FAILED";
+                case CP210x.INVALID_ACCESS_TYPE: return "CP210x_INVALID_ACCESS_TYPE";
+                case CP210x.DEVICE_NOT_FOUND: return "CP210x_DEVICE_NOT_FOUND";
+                case CP210x.DEV_ID_MISMATCH: return "DEVICE ID MISMATCH";
                 /* Unknown */
                 default: return "UNKNOWN ERROR";
             }
