@@ -37,7 +37,7 @@ namespace Iec101
 			functionCode = (byte)(controlField & 0x0F);
 
 			// Only function code 8 is accepted as a data reply.
-			if (functionCode != 0x08)
+			if (functionCode != (byte)SecondaryFunctionCode.USER_DATA)
 				return;
 
 			if (binaryMessage[HeaderLength - 1] != linkAddress)

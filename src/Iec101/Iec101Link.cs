@@ -144,7 +144,7 @@ namespace Iec101
 			{
 				// Only answers with function code 8 carry user data to pass up; other answers are
 				// ignored here.
-				if (received.FunctionCode == 0x08)
+				if (received.FunctionCode == (byte)SecondaryFunctionCode.USER_DATA)
 				{
 					theLink.OnRaiseDataEvent(received.UserData);
 				}
@@ -172,14 +172,14 @@ namespace Iec101
 
 			public override void ProcessIncomingData(Iec101Frame received)
 			{
-				if (received.FunctionCode == 0x01)
+				if (received.FunctionCode == (byte)SecondaryFunctionCode.NACK)
 				{
 					theLink.SetState(new Disconnected(theLink));
 				}
 
 				// Any code other than 0x0B sends the link back to Disconnected, so code 1 is
 				// covered by this check as well.
-				if (received.FunctionCode != 0x0B)
+				if (received.FunctionCode != (byte)SecondaryFunctionCode.STATUS_OF_LINK_OR_ACCESS_DEMAND)
 				{
 					theLink.SetState(new Disconnected(theLink));
 				}
@@ -235,13 +235,13 @@ namespace Iec101
 
 			public override void ProcessIncomingData(Iec101Frame received)
 			{
-				if (received.FunctionCode == 0x01)
+				if (received.FunctionCode == (byte)SecondaryFunctionCode.NACK)
 				{
 					theLink.SetState(new Disconnected(theLink));
 				}
 
 				// Any code other than 0 drops the link, code 1 included.
-				if (received.FunctionCode != 0x00)
+				if (received.FunctionCode != (byte)SecondaryFunctionCode.ACK)
 				{
 					theLink.SetState(new Disconnected(theLink));
 				}
