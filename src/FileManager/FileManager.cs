@@ -130,7 +130,7 @@ namespace FileManager
 				// Each record is laid out little-endian as id, start, length and checksum (4 bytes
 				// each), then the memory id (2 bytes), 6 skipped bytes, and a name of up to 40
 				// bytes ending in a zero.
-				int index = (i * 64);
+				int index = (i * FileRecord.RECORDLENGTH);
 
 				int recordId = UploadedTable[index++] + UploadedTable[index++] * 256 + UploadedTable[index++] * 65536 + UploadedTable[index++] * 16777216;
 				int startAddress = UploadedTable[index++] + UploadedTable[index++] * 256 + UploadedTable[index++] * 65536 + UploadedTable[index++] * 16777216;
@@ -141,7 +141,7 @@ namespace FileManager
 
 				int j = 0;
 				tempFileName = "";
-				while (j < 40)
+				while (j < FileRecord.FILENAME_LENGTH)
 				{
 					if (UploadedTable[index] == 0x00)
 					{
