@@ -43,8 +43,8 @@ namespace S16Tool.Lines
                 itsComboBox.Font = Fonts.f1;
                 itsComboBox.ForeColor = Color.Black;
                 itsComboBox.BackColor = Colors.controlBackground;
-                itsComboBox.Location = new Point(titleUI.Location.X + titleUI.Width + 70, ypos - 4);
-                itsComboBox.Width = 169;
+                itsComboBox.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_ONLINE_VALUE, ypos - 4);
+                itsComboBox.Width = WIDTH_ONLINE_VALUE;
                 itsComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
                 itsComboBox.Items.AddRange(enums);
                 // Throws if enums is empty, since index 0 does not exist; at least one entry is

@@ -40,8 +40,8 @@ namespace S16Tool.Lines
       ValueUI.BackColor = Colors.controlBackground;
       // Each control is placed right of the previous one, so the title width sets the row's
       // horizontal layout.
-      ValueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
-      ValueUI.Width = 150;
+      ValueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4);
+      ValueUI.Width = WIDTH_VALUE;
       ValueUI.ReadOnly = false;
       ValueUI.GotFocus += ValueUI_GotFocus;
       ValueUI.Leave += ValueUI_Leave;
@@ -50,13 +50,13 @@ namespace S16Tool.Lines
       UnitUI.Text = this.unit;
       UnitUI.Font = Fonts.f1;
       UnitUI.ForeColor = System.Drawing.Color.Black;
-      UnitUI.Width = 80;
-      UnitUI.Location = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + 15, ypos - 2);
+      UnitUI.Width = WIDTH_UNIT;
+      UnitUI.Location = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + GAP_VALUE_UNIT, ypos - 2);
       RangeUI = new Label();
       RangeUI.Text = String.Format("({0} - {1} / {2})", min, max, step);
       RangeUI.Font = Fonts.f1;
       RangeUI.ForeColor = System.Drawing.Color.Black;
-      RangeUI.Location = new System.Drawing.Point(UnitUI.Location.X + UnitUI.Width + 5, ypos - 2);
+      RangeUI.Location = new System.Drawing.Point(UnitUI.Location.X + UnitUI.Width + GAP_UNIT_RANGE, ypos - 2);
       RangeUI.AutoSize = true;
       parent.BoxUI.Controls.Add(ValueUI);
       parent.BoxUI.Controls.Add(UnitUI);

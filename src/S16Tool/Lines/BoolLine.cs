@@ -35,14 +35,14 @@ namespace S16Tool.Lines {
 			
 			// device value (always disabled)
 			DeviceValueUI = new CheckBox();
-			DeviceValueUI.Location = new Point(titleUI.Location.X + titleUI.Width + 5, ypos - 1);
+			DeviceValueUI.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 1);
 			DeviceValueUI.Size     = new Size(13, 13);
 			DeviceValueUI.Enabled  = false;
 			
 			// value
 			ValueUI = new CheckBox();
 			ValueUI.Checked   = (val==1);
-			ValueUI.Location  = new Point(DeviceValueUI.Location.X + 150 + 15, ypos - 1);
+			ValueUI.Location  = new Point(DeviceValueUI.Location.X + WIDTH_DEVICE_VALUE + GAP_DEVICE_NEW_VALUES, ypos - 1);
 			ValueUI.Size      = new Size(13, 13);
 			ValueUI.CheckedChanged += ValueUI_CheckedChanged;
 			ValueUI.KeyDown += new KeyEventHandler(ValueUI_KeyDown);

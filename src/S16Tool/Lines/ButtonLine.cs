@@ -31,7 +31,7 @@ namespace S16Tool.Lines {
 			button.Text     = btntitle;
 			button.ForeColor= Color.Black;
 			button.Cursor   = Cursors.Hand;
-			button.Location = new Point(titleUI.Location.X + titleUI.Width + 5, ypos);
+			button.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos);
 			button.Width    = 150;
 			button.Click   += new EventHandler(button_Click);
 			

@@ -41,7 +41,7 @@ namespace S16Tool.Lines
                 // Set before the handler is attached, so the starting value does not raise
                 // CheckBoxChanged.
                 itsCheckBox.Checked = initValue;
-                itsCheckBox.Location = new Point(titleUI.Location.X + titleUI.Width + 5, ypos - 6);
+                itsCheckBox.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 6);
                 itsCheckBox.CheckedChanged += ItsCheckBox_CheckedChanged;
             }
 

@@ -44,8 +44,8 @@ namespace S16Tool.Lines
                 button1.Text = button1Title;
                 button1.ForeColor = Color.Black;
                 button1.Cursor = Cursors.Hand;
-                button1.Location = new Point(200, ypos);
-                button1.Width = 100;
+                button1.Location = new Point(GAP_BEFORE_BUTTONS, ypos);
+                button1.Width = WIDTH_BUTTON;
                 button1.Click += Button1_Click;
             }
 
@@ -55,8 +55,8 @@ namespace S16Tool.Lines
                 button2.Text = button2Title;
                 button2.Cursor = Cursors.Hand;
                 button2.ForeColor = Color.Black;
-                button2.Location = new Point(button1.Location.X + button1.Width + 50, ypos);
-                button2.Width = 100;
+                button2.Location = new Point(button1.Location.X + button1.Width + GAP_BW_BUTTONS, ypos);
+                button2.Width = WIDTH_BUTTON;
                 button2.Click += Button2_Click;
             }
 

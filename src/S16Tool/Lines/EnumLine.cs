@@ -45,8 +45,8 @@ namespace S16Tool.Lines {
 			DeviceValueUI.Font      = Fonts.f1;
 			DeviceValueUI.ForeColor = Color.Black;
 			DeviceValueUI.BackColor = Colors.controlBackground;
-			DeviceValueUI.Location  = new Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
-			DeviceValueUI.Width     = 150;
+			DeviceValueUI.Location  = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4);
+			DeviceValueUI.Width     = WIDTH_DEVICE_VALUE;
 			DeviceValueUI.ReadOnly  = true;
 			DeviceValueUI.Enabled   = false;
 			
@@ -55,8 +55,8 @@ namespace S16Tool.Lines {
 			ValueUI.Font            = Fonts.f1;
 			ValueUI.ForeColor       = Color.Black;
 			ValueUI.BackColor       = Colors.controlBackground;
-			ValueUI.Location        = new Point(DeviceValueUI.Location.X + DeviceValueUI.Width + 15, ypos - 4);
-			ValueUI.Width           = 150;
+			ValueUI.Location        = new Point(DeviceValueUI.Location.X + DeviceValueUI.Width + GAP_DEVICE_NEW_VALUES, ypos - 4);
+			ValueUI.Width           = WIDTH_VALUE;
 			ValueUI.DropDownStyle   = ComboBoxStyle.DropDownList;
 			foreach(string str in enums) {
 				ValueUI.Items.Add(str);

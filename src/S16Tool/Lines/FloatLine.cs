@@ -44,8 +44,8 @@ namespace S16Tool.Lines {
 			DeviceValueUI.Font      = Fonts.f1;
 			DeviceValueUI.ForeColor = System.Drawing.Color.Black;
 			DeviceValueUI.BackColor = Colors.controlBackground;
-			DeviceValueUI.Location  = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
-			DeviceValueUI.Width     = 150;
+			DeviceValueUI.Location  = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4);
+			DeviceValueUI.Width     = WIDTH_DEVICE_VALUE;
 			DeviceValueUI.ReadOnly  = true;
 			DeviceValueUI.Enabled   = false;
 			
@@ -55,8 +55,8 @@ namespace S16Tool.Lines {
 			ValueUI.Font            = Fonts.f1;
 			ValueUI.ForeColor       = System.Drawing.Color.Black;
 			ValueUI.BackColor       = Colors.controlBackground;
-			ValueUI.Location        = new System.Drawing.Point(DeviceValueUI.Location.X + DeviceValueUI.Width + 15, ypos - 4);
-			ValueUI.Width           = 150;
+			ValueUI.Location        = new System.Drawing.Point(DeviceValueUI.Location.X + DeviceValueUI.Width + GAP_DEVICE_NEW_VALUES, ypos - 4);
+			ValueUI.Width           = WIDTH_VALUE;
 			ValueUI.GotFocus       += new EventHandler(ValueUI_GotFocus);
 			ValueUI.Leave          += new EventHandler(ValueUI_Leave);
 			ValueUI.KeyDown        += new KeyEventHandler(ValueUI_KeyDown);
@@ -66,8 +66,8 @@ namespace S16Tool.Lines {
 			UnitUI.Text      = unit;
 			UnitUI.Font      = Fonts.f1;
 			UnitUI.ForeColor = System.Drawing.Color.Black;
-			UnitUI.Width     = 80;
-			UnitUI.Location  = new Point(ValueUI.Location.X + ValueUI.Width + 15, ypos - 2);
+			UnitUI.Width     = WIDTH_UNIT;
+			UnitUI.Location  = new Point(ValueUI.Location.X + ValueUI.Width + GAP_VALUE_UNIT, ypos - 2);
 			
 			// range
 			RangeUI = new Label();
@@ -75,7 +75,7 @@ namespace S16Tool.Lines {
 			RangeUI.Text     = string.Format("({0} - {1} / {2})", FloatToString(min, digits, nfi), FloatToString(max, digits, nfi), Math.Pow(10, digits).ToString(nfi));
 			RangeUI.Font     = Fonts.f1;
 			RangeUI.ForeColor= Color.Black;
-			RangeUI.Location = new Point(UnitUI.Location.X + UnitUI.Width + 5, ypos - 2);
+			RangeUI.Location = new Point(UnitUI.Location.X + UnitUI.Width + GAP_UNIT_RANGE, ypos - 2);
 			RangeUI.AutoSize = true;
 			
 			parent.BoxUI.Controls.Add(DeviceValueUI);

@@ -30,8 +30,8 @@ namespace S16Tool.Lines
       valueUI.Font = Fonts.f1;
       valueUI.ForeColor = System.Drawing.Color.Black;
       valueUI.BackColor = Colors.controlBackground;
-      valueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
-      valueUI.Width = 150;
+      valueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4);
+      valueUI.Width = WIDTH_VALUE;
       valueUI.GotFocus += ValueUI_GotFocus;
       valueUI.Leave += ValueUI_Leave;
       valueUI.KeyDown += ValueUI_KeyDown;

@@ -21,7 +21,7 @@ namespace S16Tool.Lines {
 			ValueUI = new CheckBox();
 			ValueUI.Checked  = false;
 			ValueUI.Size     = new System.Drawing.Size(13, 13);
-			ValueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 70, ypos);
+			ValueUI.Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_ONLINE_VALUE, ypos);
 			ValueUI.Enabled  = false;
 			// AutoCheck off keeps clicks from changing the displayed reading.
 			ValueUI.AutoCheck = false;

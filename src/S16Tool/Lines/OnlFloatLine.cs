@@ -26,8 +26,8 @@ namespace S16Tool.Lines {
 			UnitUI.Text      = unit;
 			UnitUI.Font      = Fonts.f1;
 			UnitUI.ForeColor = System.Drawing.Color.Black;
-			UnitUI.Width     = 80;
-			UnitUI.Location  = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + 15, ypos - 2);
+			UnitUI.Width     = WIDTH_UNIT;
+			UnitUI.Location  = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + GAP_VALUE_UNIT, ypos - 2);
 
 			parent.BoxUI.Controls.Add(UnitUI);
 		}

@@ -54,8 +54,8 @@ namespace S16Tool.Lines
             rangeUI = new RangeBar();
             {
                 rangeUI.Font = new Font("Consolas", 8f, FontStyle.Regular);
-                rangeUI.Location = new Point(titleUI.Location.X + titleUI.Width + 70, ypos - 4);
-                rangeUI.Size = new Size(169, 20);
+                rangeUI.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_ONLINE_VALUE, ypos - 4);
+                rangeUI.Size = new Size(WIDTH_ONLINE_VALUE, 20);
             }
 
             parent.BoxUI.Controls.Add(rangeUI);

@@ -33,8 +33,8 @@ namespace S16Tool.Lines
                 ValueUI.Font = Fonts.f1;
                 ValueUI.ForeColor = Color.Black;
                 ValueUI.BackColor = Colors.controlBackground;
-                ValueUI.Location = new Point(titleUI.Location.X + titleUI.Width + 70, ypos - 4);
-                ValueUI.Width = 169;
+                ValueUI.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_ONLINE_VALUE, ypos - 4);
+                ValueUI.Width = WIDTH_ONLINE_VALUE;
                 ValueUI.ReadOnly = true;
                 // Starts disabled, which shows there is no value yet; the TextBoxText setter
                 // enables it.

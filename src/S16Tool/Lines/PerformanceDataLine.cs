@@ -96,8 +96,8 @@ namespace S16Tool.Lines
                 value1.Font = Fonts.f1;
                 value1.ForeColor = Color.Black;
                 value1.BackColor = Color.FromArgb(239, 239, 239);
-                value1.Location = new Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4);
-                value1.Width = 100;
+                value1.Location = new Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4);
+                value1.Width = WIDTH_PERFORMANCE;
                 value1.ReadOnly = true;
                 value1.BorderStyle = BorderStyle.None;
             }
@@ -108,7 +108,7 @@ namespace S16Tool.Lines
                 value2.ForeColor = Color.Black;
                 value2.BackColor = Color.FromArgb(239, 239, 239);
                 value2.Location = new Point(value1.Location.X + value1.Width, ypos - 4);
-                value2.Width = 100;
+                value2.Width = WIDTH_PERFORMANCE;
                 value2.ReadOnly = true;
                 value2.BorderStyle = BorderStyle.None;
             }
@@ -119,7 +119,7 @@ namespace S16Tool.Lines
                 value3.ForeColor = Color.Black;
                 value3.BackColor = Color.FromArgb(239, 239, 239);
                 value3.Location = new Point(value2.Location.X + value2.Width, ypos - 4);
-                value3.Width = 100;
+                value3.Width = WIDTH_PERFORMANCE;
                 value3.ReadOnly = true;
                 value3.BorderStyle = BorderStyle.None;
             }

@@ -81,8 +81,8 @@ namespace S16Tool.Lines
                 Font = Fonts.f1,
                 ForeColor = System.Drawing.Color.Black,
                 BackColor = Colors.controlBackground,
-                Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + 5, ypos - 4),
-                Width = 150,
+                Location = new System.Drawing.Point(titleUI.Location.X + titleUI.Width + GAP_TITLE_DEVICE_VALUE, ypos - 4),
+                Width = WIDTH_DEVICE_VALUE,
                 ReadOnly = true,
                 Enabled = false,
             };
@@ -93,8 +93,8 @@ namespace S16Tool.Lines
                 Font = Fonts.f1,
                 ForeColor = System.Drawing.Color.Black,
                 BackColor = Colors.controlBackground,
-                Location = new System.Drawing.Point(DeviceValueUI.Location.X + DeviceValueUI.Width + 15, ypos - 4),
-                Width = 150
+                Location = new System.Drawing.Point(DeviceValueUI.Location.X + DeviceValueUI.Width + GAP_DEVICE_NEW_VALUES, ypos - 4),
+                Width = WIDTH_VALUE
             };
 
             // GotFocus records prev_value and Leave checks the edit against it, so an invalid
@@ -110,7 +110,7 @@ namespace S16Tool.Lines
                 Text = Strings.T("({0} - {1} chars)", min, max),
                 Font = Fonts.f1,
                 ForeColor = System.Drawing.Color.Black,
-                Location = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + 15 + 80 + 5, ypos - 2),
+                Location = new System.Drawing.Point(ValueUI.Location.X + ValueUI.Width + GAP_VALUE_UNIT + WIDTH_UNIT + GAP_UNIT_RANGE, ypos - 2),
                 AutoSize = true
             };
 
