@@ -17,7 +17,7 @@ namespace S16Tool.Resources
         void AdvancedPictureBox_MouseLeave(object sender, System.EventArgs e)
         {
             Image = defaultImage;
-            Location = new Point((int)Location.X, (int)Location.Y + 1);
+            Location = new Point(Location.X, Location.Y + 1);
         }
 
         void AdvancedPictureBox_MouseEnter(object sender, System.EventArgs e)
@@ -29,7 +29,7 @@ namespace S16Tool.Resources
             Image = MouseEnterImage;
             // Enter lifts the box one pixel and leave lowers it again, so the two handlers must
             // stay paired.
-            Location = new Point((int)Location.X, (int)Location.Y - 1);
+            Location = new Point(Location.X, Location.Y - 1);
         }
 
 

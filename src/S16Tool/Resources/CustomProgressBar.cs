@@ -154,7 +154,7 @@ namespace S16Tool.Resources
         void DrawPosition(Graphics graphics)//A belső Pozícióért felel.
         {
             // E.g. Width 356 at 50% fills 178 pixels.
-            int visibleP = (int)(percentVisible / (float)100 * Width);
+            int visibleP = (int)(percentVisible / 100 * Width);
             using (Brush solidBrush = new SolidBrush(Color.FromArgb(240, ForeColor)))
             {
                 graphics.FillRectangle(solidBrush, 0, 0, visibleP, Height);
@@ -207,7 +207,7 @@ namespace S16Tool.Resources
                     // The step is the rate times the real time since the last tick, so speed does
                     // not depend on the 30 ms interval. An overshoot is pulled back to the target
                     // by the next tick.
-                    percentVisible += (float)(percentsPerMilliseconds * paintWatch.ElapsedMilliseconds);
+                    percentVisible += percentsPerMilliseconds * paintWatch.ElapsedMilliseconds;
                 }
                 else
                 {
