@@ -13,7 +13,7 @@ namespace S16Tool.Resources
         {
             InitializeComponent();
             itsState = new status();
-            itsState.value = 0;  //Nincs gond
+            itsState.value = statusValue.OK;  //Nincs gond
         }
 
 
@@ -47,7 +47,7 @@ namespace S16Tool.Resources
                 // matching image.
                 switch (value.value)
                 {
-                    case 0: StatusIcon.Visible = false;
+                    case statusValue.OK: StatusIcon.Visible = false;
                         toolTip1.Active = false;
                         break;
                     case statusValue.Error: StatusIcon.Image = StopImage;
