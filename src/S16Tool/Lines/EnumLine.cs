@@ -188,16 +188,16 @@ namespace S16Tool.Lines {
 
 		private void SetValueItemString(string value) {
 			if(Order == 0 || !parent.Active) {return;}
-			int num = -1;
+			int index = -1;
 			for(int i=0; i<enums.Length; i++) {
 				if(enums[i] == value) {
-					num = i;
+					index = i;
 					break;
 				}
 			}
-			if(num == -1) {return;}
+			if(index == -1) {return;}
 			
-			val = num;
+			val = index;
 			if(ValueUI != null) {
 				ValueUI.SelectedIndex = val;
 				Changed = (ValueUI.Items[val].ToString() != DeviceValueUI.Text);

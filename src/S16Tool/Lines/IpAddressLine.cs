@@ -106,9 +106,9 @@ namespace S16Tool.Lines
 
     void Button_Click(object sender, EventArgs e)
     {
-      Action bC = ButtonClicked;
-      if (bC != null)
-        bC();
+      Action buttonClicked = ButtonClicked;
+      if (buttonClicked != null)
+        buttonClicked();
     }
   }
 }
