@@ -156,11 +156,11 @@ namespace S16Tool.Resources
       {
         return;
       }
-      Type ui;
-      // Every tile wired in the constructor is a key. An unknown sender would leave ui null, and
+      Type modeType;
+      // Every tile wired in the constructor is a key. An unknown sender would leave modeType null, and
       // CreateInstance would throw.
-      buttonModes.TryGetValue(sender, out ui);
-      var newMode = (AppMode)Activator.CreateInstance(ui, itsUI);
+      buttonModes.TryGetValue(sender, out modeType);
+      var newMode = (AppMode)Activator.CreateInstance(modeType, itsUI);
       OnRaiseStartPageButtonClickEvent(newMode);
     }
 
@@ -180,19 +180,19 @@ namespace S16Tool.Resources
 
     private void ChangeInfoOpacity(float opacityvalue)
     {
-      var LogoImage = S16Tool.Properties.Resources.info;
-      var newImage = new Bitmap(LogoImage.Width, LogoImage.Height);
+      var infoImage = S16Tool.Properties.Resources.info;
+      var newImage = new Bitmap(infoImage.Width, infoImage.Height);
       using (var graphics = Graphics.FromImage(newImage))
       {
         // Matrix33 scales the alpha channel: 0 gives a transparent icon, 1 the original.
         var colorMatrix = new ColorMatrix { Matrix33 = opacityvalue };
         var attr = new ImageAttributes();
         attr.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-        graphics.DrawImage(LogoImage, new Rectangle(0, 0, newImage.Width, newImage.Height), 0, 0, LogoImage.Width,
-          LogoImage.Height, GraphicsUnit.Pixel, attr);
+        graphics.DrawImage(infoImage, new Rectangle(0, 0, newImage.Width, newImage.Height), 0, 0, infoImage.Width,
+          infoImage.Height, GraphicsUnit.Pixel, attr);
         attr.Dispose();
       }
-      LogoImage.Dispose();
+      infoImage.Dispose();
       Image oldImage = infoPicture.Image;
       infoPicture.Image = newImage;
       oldImage.Dispose();
