@@ -37,15 +37,15 @@ namespace S16Tool
 			ui.itsDeviceList.CreateUI(ui.itsConnectionPage, true, ui.MainButtonClicked, ui.CP210xDownload, ui.ManuallyRefreshDevices);
 
 			var advancedFieldset = new AdvancedFieldset("fs_advanced", Strings.T("Advanced settings"));
-			var fwChooseLine = new FilePathLine("configpath", Strings.T("Config. path"), ui.itsPaths.Config, Strings.T("Download config."),true);
-			fwChooseLine.SelectButtonClicked += ui.GetNewPath;
-			fwChooseLine.PerformOperationClicked += ui.DownloadConfigByUser;
-			fwChooseLine.PathChanged += ui.ConfigPathChanged;
+			var configPathLine = new FilePathLine("configpath", Strings.T("Config. path"), ui.itsPaths.Config, Strings.T("Download config."),true);
+			configPathLine.SelectButtonClicked += ui.GetNewPath;
+			configPathLine.PerformOperationClicked += ui.DownloadConfigByUser;
+			configPathLine.PathChanged += ui.ConfigPathChanged;
 
-			var configFileLine = new FilePathLine("fwfile", Strings.T("Firmware path"), ui.itsPaths.Firmware, Strings.T("Download fw."), true);
-			configFileLine.SelectButtonClicked += ui.GetNewFile;
-			configFileLine.PerformOperationClicked += ui.DownloadFirmwareByUser;
-			configFileLine.PathChanged += ui.FwPathChanged;
+			var fwFileLine = new FilePathLine("fwfile", Strings.T("Firmware path"), ui.itsPaths.Firmware, Strings.T("Download fw."), true);
+			fwFileLine.SelectButtonClicked += ui.GetNewFile;
+			fwFileLine.PerformOperationClicked += ui.DownloadFirmwareByUser;
+			fwFileLine.PathChanged += ui.FwPathChanged;
 
 			var uartFwFileLine = new FilePathLine("uartfwfile", Strings.T("Firmware path") + " (UART)", ui.itsPaths.UartFirmware, Strings.T("UART boot"), true);
 			uartFwFileLine.SelectButtonClicked += ui.GetNewUartFile;
@@ -55,8 +55,8 @@ namespace S16Tool
 			var logLine = new CheckBoxLine("showlog", Strings.T("Log view"), true);
 			logLine.CheckBoxChanged += ui.LogBoxChanged;
 
-			advancedFieldset.AddLine(fwChooseLine);
-			advancedFieldset.AddLine(configFileLine);
+			advancedFieldset.AddLine(configPathLine);
+			advancedFieldset.AddLine(fwFileLine);
 			advancedFieldset.AddLine(uartFwFileLine);
 			advancedFieldset.AddLine(logLine);
 
