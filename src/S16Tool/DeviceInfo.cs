@@ -501,9 +501,9 @@ namespace S16Tool
 				return false;
 			}					
 
-            OnlineFieldset page = new OnlineFieldset(fname, act);
-            page.CounterResetClicked += mf.ResetCounterByIndex;
-			mf.itsOnlinePage.AddFunction(page);
+            OnlineFieldset fs = new OnlineFieldset(fname, act);
+            fs.CounterResetClicked += mf.ResetCounterByIndex;
+			mf.itsOnlinePage.AddFunction(fs);
 					
 			while (xml.Read())
 			{								
@@ -516,7 +516,7 @@ namespace S16Tool
 					}
 					return true;															
 				}
-				if ((xml.Name == "onl") && (!XmlOnl(page)))							
+				if ((xml.Name == "onl") && (!XmlOnl(fs)))							
 					return false;																
 			}										
 			return false;					
@@ -966,12 +966,12 @@ namespace S16Tool
 
 			// One function name can exist on both the parameter and the online page, and both get
 			// the same title.
-			Fieldset page = mf.itsParamPage.FindFunctionByName(functionName);
-			Fieldset op = mf.itsOnlinePage.FindFunctionByName(functionName);
-			if (page != null)
-				page.Title = functionLang;
-			if (op != null)
-				op.Title = functionLang;
+			Fieldset paramFunction = mf.itsParamPage.FindFunctionByName(functionName);
+			Fieldset onlineFunction = mf.itsOnlinePage.FindFunctionByName(functionName);
+			if (paramFunction != null)
+				paramFunction.Title = functionLang;
+			if (onlineFunction != null)
+				onlineFunction.Title = functionLang;
 		
 			while (xml.Read())
 			{
@@ -989,16 +989,16 @@ namespace S16Tool
 					}
 					String lineName = xml.Value;					
 					
-					if (page != null)
+					if (paramFunction != null)
 					{
-                        Line line = page.FindLineByName(lineName);
+                        Line line = paramFunction.FindLineByName(lineName);
 						if (line != null)
 							line.SetLanguage(xml);
 					}
 					
-					if (op != null)
+					if (onlineFunction != null)
 					{
-                        Line line = op.FindLineByName(lineName);
+                        Line line = onlineFunction.FindLineByName(lineName);
 						if (line != null)
 							line.SetLanguage(xml);
 					}
@@ -1032,7 +1032,7 @@ namespace S16Tool
 						AttributeError("name");
 						return false;
 					}
-					String currentLang = xml.Value;
+					String name = xml.Value;
 
 					xml.MoveToNextAttribute();
 					if (xml.Name != "title")
@@ -1040,31 +1040,31 @@ namespace S16Tool
 						AttributeError("title");
 						return false;
 					}
-					String currentLangString = xml.Value;					
-					if (currentLangString == String.Empty)					
-						currentLangString = currentLang;
+					String title = xml.Value;					
+					if (title == String.Empty)					
+						title = name;
 
 					// An l10n name that matches a matrix fieldset starts a new group; the entries
 					// after it are tried as rows first and then as columns of every fieldset seen
 					// so far.
-					MatrixFieldset currentMx = ((MatrixFieldset)mf.itsParamPage.FindFunctionByName(currentLang));
+					MatrixFieldset currentMx = ((MatrixFieldset)mf.itsParamPage.FindFunctionByName(name));
 					if (currentMx != null)
 					{
 						Array.Resize(ref handledMatrixFunctions, handledMatrixFunctions.Length + 1);
 						handledMatrixFunctions[handledMatrixFunctions.Length - 1] = currentMx;						
-						currentMx.Title = currentLangString;
+						currentMx.Title = title;
 						continue;
 					}
 					 
 					for (int k = 0; k < handledMatrixFunctions.Length; k++)
 					{
-						Line line = handledMatrixFunctions[k].FindLineByName(currentLang);
+						Line line = handledMatrixFunctions[k].FindLineByName(name);
 						if (line != null)
 						{
-							line.Title = currentLangString;
+							line.Title = title;
 							continue;
 						}
-						handledMatrixFunctions[k].SetColumnLanguage(currentLang, currentLangString);
+						handledMatrixFunctions[k].SetColumnLanguage(name, title);
 					}
 				}
 			}
