@@ -225,7 +225,7 @@ namespace S16Tool
 			this.readUI.Location = new System.Drawing.Point(32, 3 * UIParameters.LINEGAP);
 			this.readUI.Multiline = true;
 			this.readUI.ReadOnly = true;
-			this.readUI.Size = new Size(580, (int)(MEMORY_READ_GAP - UIParameters.LINEGAP));
+			this.readUI.Size = new Size(580, MEMORY_READ_GAP - UIParameters.LINEGAP);
 			this.readUI.BackColor = Color.White;
 
 			#region "Map UI's"
@@ -277,7 +277,7 @@ namespace S16Tool
 
             // The frame height covers two rows of input controls plus the dump area and a 20-pixel
             // margin.
-            this.BoxUI.Height = (int)(2 * UIParameters.LINEGAP + MEMORY_READ_GAP+20);
+            this.BoxUI.Height = 2 * UIParameters.LINEGAP + MEMORY_READ_GAP+20;
 
 			// The first read happens as soon as the controls exist, so the dump is never empty
 			// after creation.
@@ -577,13 +577,13 @@ namespace S16Tool
 		/// </summary>
 		private void btnLeft_Click(object sender, EventArgs e)
 		{
-			int pos = this.MaxReadLength;
+			int size = this.MaxReadLength;
 			// Paging back past address 0 wraps around to the last full window, at Size -
 			// MaxReadLength. For example, with Size 0x8000 and a window of 256, pressing this at 0
 			// goes to 0x7F00.
-			if (this.address - pos < 0)
+			if (this.address - size < 0)
 			{
-				this.address = selectedMemory.Size - pos;
+				this.address = selectedMemory.Size - size;
 			}
 			else
 			{
