@@ -364,9 +364,9 @@ namespace S16Tool
         {
             // Matches are counted first so that "(no matches)" can be shown without moving the
             // selection.
-            int num = this.GetNumOfFoundElements();
+            int foundCount = this.GetNumOfFoundElements();
 
-            if (num == 0)
+            if (foundCount == 0)
             {
                 this.ui_NumOfFound.Text = Strings.T("(no matches)");
             }
@@ -380,7 +380,7 @@ namespace S16Tool
                 }
                 else
                 {
-                    this.ui_NumOfFound.Text = Strings.T("{0} results", num);
+                    this.ui_NumOfFound.Text = Strings.T("{0} results", foundCount);
                     this.ui_S16Log.SelectionStart = index;
                     this.ui_S16Log.SelectionLength = this.ui_SearchText.Text.Length;
                     this.ui_S16Log.Focus();
