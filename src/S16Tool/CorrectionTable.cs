@@ -21,8 +21,8 @@ namespace S16Tool
 
 			for (var i = 0; i < CHANNEL_NUMBER; i++)
 			{
-				var tmp = new byte[132];
-				Array.Copy(data, i * 132, tmp, 0, 132);
+				var tmp = new byte[ChannelCorrection.SIZE];
+				Array.Copy(data, i * ChannelCorrection.SIZE, tmp, 0, ChannelCorrection.SIZE);
 				// Channel i takes bytes i*132 up to i*132+131; channel 2, for example, starts at
 				// 264.
 				channels[i] = new ChannelCorrection(tmp);
