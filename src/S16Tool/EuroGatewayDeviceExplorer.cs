@@ -199,9 +199,9 @@ namespace S16Tool
             if (requested == null) return deviceList;
             // The requested device is moved to index 0 and the others keep their relative order.
             // For example, with [A, B, C] and B requested, the result is [B, A, C].
-            var restOfList = new List<Device> { requested };
-            restOfList.AddRange(deviceList.FindAll(x => x != requested));
-            return restOfList;
+            var reorderedList = new List<Device> { requested };
+            reorderedList.AddRange(deviceList.FindAll(x => x != requested));
+            return reorderedList;
         }
 
         /// <summary>
