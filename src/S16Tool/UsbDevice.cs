@@ -354,9 +354,7 @@ namespace S16Tool
                     productString = Array.FindAll(productString, x => x != 0);
                     string convertedProductString = Encoding.UTF8.GetString(productString);
 
-                    string tmp1 = convertedProductString.ToUpper();
-                    string tmp2 = rDeviceID;
-                    if (tmp1 == tmp2)
+                    if (convertedProductString.ToUpper() == rDeviceID)
                     {
                         CP210xID = dev;
                         ProductString = convertedProductString;
@@ -383,14 +381,12 @@ namespace S16Tool
                         VendorID = vendorId;
                         ProductID = productId;
                         serialNumber = Array.FindAll(serialNumber, x => x != 0);
-                        string convertedSerialNumber = Encoding.UTF8.GetString(serialNumber);
-                        SerialNumber = convertedSerialNumber;
+                        SerialNumber = Encoding.UTF8.GetString(serialNumber);
                         MaxPower = maxPower;
                         DeviceVersion = deviceVersion;
                         SelfPower = selfPower;
                         productDescriptionString = Array.FindAll(productDescriptionString, x => x != 0);
-                        string convertedProductDescriptionString = Encoding.UTF8.GetString(productDescriptionString);
-                        DeviceProductString = convertedProductDescriptionString;
+                        DeviceProductString = Encoding.UTF8.GetString(productDescriptionString);
                     }
                 }
             }
