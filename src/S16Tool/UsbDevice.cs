@@ -95,9 +95,9 @@ namespace S16Tool
             ParFieldset fsHardwareProp;
             fsHardwareProp = new ParFieldset("specific2", true);
             fsHardwareProp.Title = Strings.T("Hardware properties");
-            TextLine tlProdDescription = new TextLine("deviceproductstring", DeviceProductString, 0, 126, 0, 1, 0);
+            TextLine tlProdDescription = new TextLine("deviceproductstring", DeviceProductString, 0, CP210x.MAX_PRODUCT_STRLEN, 0, 1, 0);
             tlProdDescription.Title = Strings.T("Product description");       
-            TextLine tlSerialNumber = new TextLine("serialnumber", SerialNumber, 0, 63, 0, 1, 0);
+            TextLine tlSerialNumber = new TextLine("serialnumber", SerialNumber, 0, CP210x.MAX_SERIAL_STRLEN, 0, 1, 0);
             tlSerialNumber.Title = Strings.T("Serial number");
             HexadecimalIntegerLine tlVendorId = new HexadecimalIntegerLine("vendorID", 0, 0xFFFF, 1, VendorID);
             tlVendorId.Title = Strings.T("Vendor ID");
@@ -105,7 +105,7 @@ namespace S16Tool
             tlProductId.Title = Strings.T("Product ID");
             HexadecimalIntegerLine tlDeviceVersion = new HexadecimalIntegerLine("deviceversion", 0, 0xFFFF, 1, DeviceVersion);
             tlDeviceVersion.Title = Strings.T("Device version");
-            HexadecimalIntegerLine tlMaxPower = new HexadecimalIntegerLine("maxpower", 0, 0xFA, 1, MaxPower);
+            HexadecimalIntegerLine tlMaxPower = new HexadecimalIntegerLine("maxpower", 0, CP210x.MAX_MAXPOWER, 1, MaxPower);
             tlMaxPower.Title = Strings.T("Max power");
             BoolLine tlSelfPower = new BoolLine("selfpower", SelfPower, 0, 1, 0);
             tlSelfPower.Title = Strings.T("Self power");
@@ -155,10 +155,10 @@ namespace S16Tool
             IntPtr hdl = new IntPtr();
 
             byte[] convertedSerialNumber = Encoding.UTF8.GetBytes(SerialNumber);
-            Array.Resize(ref convertedSerialNumber, 63);
+            Array.Resize(ref convertedSerialNumber, CP210x.MAX_SERIAL_STRLEN);
 
             byte[] convertedProductString = Encoding.UTF8.GetBytes(DeviceProductString);
-            Array.Resize(ref convertedProductString, 126);
+            Array.Resize(ref convertedProductString, CP210x.MAX_PRODUCT_STRLEN);
 
             CP210x.Open(CP210xID, ref hdl);
             try
@@ -348,8 +348,8 @@ namespace S16Tool
 
                 for (uint dev = 0; dev < numDevs; dev++)
                 {
-                    byte[] productString = new byte[256];
-                    ReturnCode = CP210x.GetProductString(dev, productString, 0);
+                    byte[] productString = new byte[CP210x.MAX_DEVICE_STRLEN];
+                    ReturnCode = CP210x.GetProductString(dev, productString, CP210x.RETURN_SERIAL_NUMBER);
 
                     productString = Array.FindAll(productString, x => x != 0);
                     string convertedProductString = Encoding.UTF8.GetString(productString);
@@ -364,18 +364,18 @@ namespace S16Tool
                         ReturnCode = CP210x.GetDeviceVid(hdl, out vendorId);
                         ushort productId;
                         ReturnCode = CP210x.GetDevicePid(hdl, out productId);
-                        byte[] serialNumber = new byte[63];
-                        byte unused1 = new byte();
-                        ReturnCode = CP210x.GetDeviceSerialNumber(hdl, serialNumber, out unused1, true);
+                        byte[] serialNumber = new byte[CP210x.MAX_SERIAL_STRLEN];
+                        byte serialNumberLength = new byte();
+                        ReturnCode = CP210x.GetDeviceSerialNumber(hdl, serialNumber, out serialNumberLength, true);
                         byte maxPower;
                         ReturnCode = CP210x.GetMaxPower(hdl, out maxPower);
                         ushort deviceVersion;
                         ReturnCode = CP210x.GetDeviceVersion(hdl, out deviceVersion);
                         bool selfPower;
                         ReturnCode = CP210x.GetSelfPower(hdl, out selfPower);
-                        byte[] productDescriptionString = new byte[126];
-                        byte unused2;
-                        ReturnCode = CP210x.GetDeviceProductString(hdl, productDescriptionString, out unused2, true);
+                        byte[] productDescriptionString = new byte[CP210x.MAX_PRODUCT_STRLEN];
+                        byte productDescriptionLength;
+                        ReturnCode = CP210x.GetDeviceProductString(hdl, productDescriptionString, out productDescriptionLength, true);
                         ReturnCode = CP210x.Close(hdl);
 
                         VendorID = vendorId;
@@ -400,7 +400,7 @@ namespace S16Tool
         bool UpdateUsbSerialNumber(string newSerialNumber)
         {
             byte[] convertedSerialNumber = Encoding.UTF8.GetBytes(newSerialNumber);
-            Array.Resize(ref convertedSerialNumber, 63);
+            Array.Resize(ref convertedSerialNumber, CP210x.MAX_SERIAL_STRLEN);
 
             IntPtr hdl = new IntPtr();
 
