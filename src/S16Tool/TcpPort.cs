@@ -89,16 +89,16 @@ namespace S16Tool
 			}
 
             // Подключаемся к шлюзу с таймаутом CONNECT_TIMEOUT
-            IAsyncResult itsResult = itsClient.BeginConnect(remoteEndPoint.Address, remoteEndPoint.Port, null, null);
+            IAsyncResult connectResult = itsClient.BeginConnect(remoteEndPoint.Address, remoteEndPoint.Port, null, null);
             // BeginConnect plus a wait handle bounds the connect time to CONNECT_TIMEOUT ms; on
             // timeout the pending attempt is left to the next Open or Close, which close it, and a
             // SocketException with WSAETIMEDOUT is thrown.
-            if (!itsResult.AsyncWaitHandle.WaitOne(CONNECT_TIMEOUT))
+            if (!connectResult.AsyncWaitHandle.WaitOne(CONNECT_TIMEOUT))
             {
                 throw new SocketException(WSAETIMEDOUT);
             }
             // EndConnect rethrows any connection error raised by the asynchronous attempt.
-            itsClient.EndConnect(itsResult);
+            itsClient.EndConnect(connectResult);
 
             itsStream = itsClient.GetStream();
 
@@ -162,15 +162,15 @@ namespace S16Tool
 			// A single Read returns whatever has arrived so far, at most BUFFER_SIZE bytes; a
 			// longer reply needs more calls.
 			byte[] data = new byte[BUFFER_SIZE];
-			int raw = 0;
+			int bytesRead = 0;
 			
 			try
 			{
 				// По дефолту вызывается с таймаутом в неопределённое время
-				raw = itsStream.Read(data, 0, data.Length);
+				bytesRead = itsStream.Read(data, 0, data.Length);
 				// Zero bytes from a blocking read means the peer closed the connection, so it is
 				// reported as an error rather than an empty packet.
-				if (raw == 0)
+				if (bytesRead == 0)
 				{
 					// Обработка обрыва соединения (т.н. 0-bytes recieve)
 					throw new IOException(Strings.T("Network stream has been closed by the remote device"));
@@ -183,7 +183,7 @@ namespace S16Tool
 			}
 			
 			// Trims the 8 KB buffer to the bytes actually received.
-			Array.Resize(ref data, raw);
+			Array.Resize(ref data, bytesRead);
 			return data;
 		}
 		
