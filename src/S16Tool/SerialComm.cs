@@ -158,11 +158,11 @@ namespace S16Tool
 			// Сбрасываем значение дополнительного таймаута
 			extraTimeout = 0;
 			
-			int raw = itsSerialPort.BytesToRead;
-			byte[] data = new byte[raw];
+			int bytesToRead = itsSerialPort.BytesToRead;
+			byte[] data = new byte[bytesToRead];
 			
 			// A signal with nothing to read yields an empty array rather than an exception.
-			if (raw == 0)
+			if (bytesToRead == 0)
 			{
 				return data; // Если прилетел пустой массив, удовлетворяем запрос пустым массивом
 			}
