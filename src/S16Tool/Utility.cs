@@ -52,13 +52,13 @@ namespace S16Tool
                 {
                     result += copyFilesPath[i][j];
                 }
-                string converttmp = "";
+                string ticksText = "";
                 for (int j = copyFilesPath[i].Length - 22; j < (copyFilesPath[i].Length - 4); j++)
                 {
-                    converttmp += copyFilesPath[i][j];
+                    ticksText += copyFilesPath[i][j];
                 }
-                long convert = Convert.ToInt64(converttmp);
-                result += " " + Convert.ToString(new DateTime(convert));
+                long ticks = Convert.ToInt64(ticksText);
+                result += " " + Convert.ToString(new DateTime(ticks));
                 if (i < (copyFilesPath.Length - 1))
                 {
                     result += ",";
