@@ -129,11 +129,11 @@ namespace S16Tool
             // FunctionBlock.
             if (xmlFunction.Name == "matrix")
             {
-                functionBlock = new MatrixFunctionBlock(name: xmlFunction.Name, isActive: isActive);
+                functionBlock = new MatrixFunctionBlock(name: xmlFunction.Name, active: isActive);
             }
             else
             {
-                functionBlock = new FunctionBlock(name: xmlFunction.Name, isActive: isActive);
+                functionBlock = new FunctionBlock(name: xmlFunction.Name, active: isActive);
             }
 
             // A function with no parameters element is valid and returns an empty block.
