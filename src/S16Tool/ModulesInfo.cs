@@ -57,7 +57,7 @@ namespace S16Tool
 
         /// <summary>
         /// Only the first character is inspected. For example, "2 running" maps to "matched"
-        /// because Error is value 2, and "3..." maps to "internal".
+        /// and "3..." maps to "internal".
         /// </summary>
         private string ParseStatusFromModuleStatus(string moduleStatus)
         {
@@ -68,18 +68,18 @@ namespace S16Tool
                 throw new DescriptorException("\"moduleStatus\" cannot be empty");
             }
 
-            int hlp;
-            if (!int.TryParse(moduleStatus.Substring(0, 1), out hlp))
+            int statusDigit;
+            if (!int.TryParse(moduleStatus.Substring(0, 1), out statusDigit))
             {
                 return moduleStatus;//return actual text status
             }
 
-            if (hlp == (int)statusValue.Error)
+            if (statusDigit == 2)
             {
                 return "matched";
             }
 
-            if (hlp == 3)
+            if (statusDigit == 3)
             {
                 return "internal";
             }
