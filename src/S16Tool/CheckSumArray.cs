@@ -37,7 +37,7 @@ namespace S16Tool
 			{
 				// Bytes are summed in blocks of at most 16384, so 40000 bytes give three blocks of
 				// 16384, 16384 and 7232 bytes.
-				int count = queue.Count < 16384 ? queue.Count : 16384;
+				int count = queue.Count < FileManager.FileRecord.MAXIMUM_CHK_SEGMENT ? queue.Count : FileManager.FileRecord.MAXIMUM_CHK_SEGMENT;
 				uint segment = 0;
 				for (int i = 0; i < count; i++)
 					segment += queue.Dequeue();

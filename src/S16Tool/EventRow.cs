@@ -156,7 +156,7 @@ namespace S16Tool
             }
             theRow = new EventRowControl();
             theRow.Location = new Point(gap, vPos);
-            theRow.Size = new Size(700, gap);
+            theRow.Size = new Size(UIParameters.EVENT_WIDTH, gap);
             theRow.Time = itsTime;
             theRow.Function = itsFunction;
             theRow.Title = itsTitle;

@@ -43,7 +43,7 @@ namespace S16Tool
         /// <param name="_name">The _name.</param>
         UsbDevice(string _deviceID, string _pnpDeviceID, string _name)
         {
-            if (_deviceID.Contains("10C4"))
+            if (_deviceID.Contains(DeviceParameters.DEVICE_VID))
             {
                 rDeviceID = _deviceID.Substring(22);
             }
@@ -275,7 +275,7 @@ namespace S16Tool
                 String deviceID = (string)mObj.GetPropertyValue("DeviceID");
                 String description = (string)mObj.GetPropertyValue("Description");
 
-                if (deviceID.Contains("10C4") && description == "Silicon Labs CP210x USB to UART Bridge")
+                if (deviceID.Contains(DeviceParameters.DEVICE_VID) && description == DeviceParameters.HW_DESCRIPTION)
                 {
                     String pnpDeviceID = (string)mObj.GetPropertyValue("PNPDeviceID");
                     String name = (string)mObj.GetPropertyValue("Name");
@@ -325,7 +325,7 @@ namespace S16Tool
 
         void SetPortNameFromRegistry()
         {
-            string key = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Enum\";
+            string key = DeviceParameters.REGKEY_USB;
             key += rPnpDeviceID.Replace(@"\\", @"\");
 
             key += @"\Device Parameters";

@@ -190,7 +190,7 @@ namespace UserRequests
             {
                 // The loop advances by the length actually requested, so the last, shorter chunk
                 // ends exactly at startAddress + numberOfBytes.
-                currentRequestLength = Math.Min(requestByteCount, (Int16)2048);
+                currentRequestLength = Math.Min(requestByteCount, FileRecord.MAXIMUM_PAYLOAD);
                 requestByteCount -= currentRequestLength;
 
                 MemoryRead request = new MemoryRead(i, currentRequestLength, targetMemory);
@@ -356,18 +356,18 @@ namespace UserRequests
         /// </summary>
         private bool SendFileSegments(List<byte> fileBuffer, Int32 fileStartAddress, S16Tool.Memory targetMemory)
         {
-            Int32 segmentCount = fileBuffer.Count / 2048;
-            if (fileBuffer.Count % 2048 > 0) 
+            Int32 segmentCount = fileBuffer.Count / FileRecord.MAXIMUM_PAYLOAD;
+            if (fileBuffer.Count % FileRecord.MAXIMUM_PAYLOAD > 0) 
                 ++segmentCount;
             for (Int32 i = 0; i < segmentCount; ++i)
             {
-                Int32 segmentLength = 2048;
+                Int32 segmentLength = FileRecord.MAXIMUM_PAYLOAD;
                 if (i == segmentCount - 1)
                 {
                     // Handle the last (maybe incomplete) segment
-                    segmentLength = fileBuffer.Count - (i * 2048);
+                    segmentLength = fileBuffer.Count - (i * FileRecord.MAXIMUM_PAYLOAD);
                 }
-                Int32 targetAddress = i * 2048 + fileStartAddress;
+                Int32 targetAddress = i * FileRecord.MAXIMUM_PAYLOAD + fileStartAddress;
 
                 // Make sure that the target is ready to rumble
                 CheckMemoryStatus status = new CheckMemoryStatus(targetMemory, false);
@@ -377,7 +377,7 @@ namespace UserRequests
                 }
 
                 // Send the data to the device
-                MemoryWrite writeMemory = new MemoryWrite(targetAddress, targetMemory, fileBuffer.GetRange(i * 2048, segmentLength));
+                MemoryWrite writeMemory = new MemoryWrite(targetAddress, targetMemory, fileBuffer.GetRange(i * FileRecord.MAXIMUM_PAYLOAD, segmentLength));
                 if(!writeMemory.ExecuteWithResult())
                 {
                     return false;
